@@ -28,8 +28,8 @@ public class AllPanels : MonoBehaviour
             {
                 for (int k = 0; k < panels[j].refs.Count; k++)
                 {
-                    if (j == i) panels[j].refs[k].to = 0;
-                    if (j < i) panels[j].refs[k].to--;
+                    if (panels[j].refs[k].to == i) panels[j].refs[k].to = 0;
+                    else if (panels[j].refs[k].to > i) panels[j].refs[k].to--;
                 }
             }
 
@@ -37,8 +37,8 @@ public class AllPanels : MonoBehaviour
             {
                 for (int k = 0; k < panels[j].friends.Count; k++)
                 {
-                    if (j == i) panels[j].friends[k] = 0;
-                    if (j < i) panels[j].friends[k]--;
+                    if (panels[j].friends[k] == i) panels[j].friends[k] = 0;
+                    else if (panels[j].friends[k] > i) panels[j].friends[k]--;
                 }
             }
         }

@@ -474,7 +474,7 @@ public class CarControl : MonoBehaviour {
 
 		// Keeps the emitters close to level in world space. Dividing by 360 keeps each angle
 		// within one degree of zero whatever the car's rotation.
-		MotorExhaustGas.transform.eulerAngles = new Vector3(0-transform.eulerAngles.x/360,0-transform.eulerAngles.y/360,0-transform.eulerAngles.y/360);
+		MotorExhaustGas.transform.eulerAngles = new Vector3(0-transform.eulerAngles.x/360,0-transform.eulerAngles.y/360,0-transform.eulerAngles.z/360);
 		for(int i = 0;i < Fire.Length;i++)
 		{
 			Fire[i].transform.eulerAngles = new Vector3(0-transform.eulerAngles.x/360,0-transform.eulerAngles.y/360,0-transform.eulerAngles.z/360);

@@ -40,6 +40,7 @@ public class PlayerCanvas : MonoBehaviour {
         AdController.singleton.LoadRewardedVideo();
         MoneyTxt.text = Shop.money + "$";
         ShopButton.onClick.AddListener(() => ShowOrHideShopPanel());
+        ToMenuBtn.onClick.AddListener(() => ToMenu());
         AddFreeMoney.onClick.AddListener(() => GameObject.FindGameObjectWithTag("AdController").GetComponent<AdController>().ShowRewardedVideo());
         // The canvas starts hidden. GameManager shows it again once traffic has finished its first
         // pass.

@@ -138,8 +138,7 @@ public class CivilController : HumanControllerBase {
         }
         set
         {
-            // The aim setter writes to m_move, not m_aim.
-            m_mov.m_move = value;
+            m_mov.m_aim = value;
         }
     }
 
