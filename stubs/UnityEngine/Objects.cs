@@ -110,6 +110,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return m_components.OfType<T>().FirstOrDefault(); }
         public Component GetComponent(Type type) { return m_components.FirstOrDefault(type.IsInstanceOfType); }
+        public T[] GetComponents<T>() { return m_components.OfType<T>().ToArray(); }
         public Component GetComponent(string type) { return m_components.FirstOrDefault(c => c.GetType().Name == type); }
         public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>()
