@@ -54,7 +54,7 @@ public static class Program
         string cmd = a[0];
         if (cmd == "frames") { Host.Frames(int.Parse(a[1])); return "ok"; }
         if (cmd == "key") { Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), a[1])); return "ok"; }
-        if (cmd == "axis") { Host.SetAxis(a[1], F(a[2])); return "ok"; }
+        if (cmd == "axis") { Host.SetAxis(string.Join(" ", a.Skip(1).Take(a.Length - 2)), F(a[a.Length - 1])); return "ok"; }
         if (cmd == "button") { Host.SetButton(a[1], a[2] == "on"); return "ok"; }
         if (cmd == "screen")
             return string.Join("\n", Object.FindObjectsOfType(typeof(Text)).Cast<Text>().Select(t => PathOf(t.transform) + ": " + t.text));

@@ -44,7 +44,7 @@ namespace UnityEngine
         internal static readonly Dictionary<int, Action> s_scenes = new Dictionary<int, Action>();
         internal static readonly List<AsyncOperation> s_loads = new List<AsyncOperation>();
         internal static int s_pendingScene = -1;
-        internal static bool s_prefabMode, s_deferred, s_quit;
+        internal static bool s_prefabMode, s_deferred, s_cloning, s_quit;
         internal static int s_frame;
 
         internal static IEnumerable<GameObject> LiveObjects() { return s_objects.ToArray().Where(g => !g.m_destroyed); }
@@ -55,7 +55,7 @@ namespace UnityEngine
             s_objects.Add(go);
         }
 
-        static bool Running(GameObject go) { return !go.m_isPrefab && !go.m_destroyed && !s_deferred; }
+        static bool Running(GameObject go) { return !go.m_isPrefab && !go.m_destroyed && !s_deferred && !s_cloning; }
 
         internal static void OnComponentAdded(Component c)
         {
@@ -78,7 +78,7 @@ namespace UnityEngine
         internal static void Sync(Behaviour b)
         {
             if (!b.m_awoken) return;
-            bool live = !b.m_destroyed && b.m_Enabled && b.gameObject.m_live;
+            bool live = !b.m_dying && b.m_Enabled && b.gameObject.m_live;
             if (live == b.m_isLive) return;
             b.m_isLive = live;
             if (b is MonoBehaviour) Call(b, live ? "OnEnable" : "OnDisable", false, null);
@@ -222,16 +222,17 @@ namespace UnityEngine
             else obj.m_destroyed = true;
         }
 
+        /// <summary>OnDisable and OnDestroy run while the component still counts as alive, as in Unity.</summary>
         static void DestroyComponent(Component c)
         {
-            if (c.m_destroyed) return;
-            var b = c as Behaviour;
-            c.m_destroyed = true;
-            if (b != null && b.m_awoken)
+            if (c.m_destroyed || c.m_dying) return;
+            c.m_dying = true;
+            if (c is Behaviour b && b.m_awoken)
             {
                 Sync(b);
                 if (b is MonoBehaviour) Call(b, "OnDestroy", false, null);
             }
+            c.m_destroyed = true;
         }
 
         // ---- instantiate
@@ -242,7 +243,10 @@ namespace UnityEngine
             if (srcGo == null) return original;
             var map = new Dictionary<Object, Object>();
             var created = new List<GameObject>();
-            var copy = CloneTree(srcGo, map, created);
+            s_cloning = true;
+            GameObject copy;
+            try { copy = CloneTree(srcGo, map, created); }
+            finally { s_cloning = false; }
             foreach (var pair in map.ToArray())
                 if (pair.Key is Component sc) Serializer.CopyFields(sc, (Component)pair.Value, map);
             copy.name = srcGo.name + "(Clone)";

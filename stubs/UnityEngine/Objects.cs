@@ -52,6 +52,7 @@ namespace UnityEngine
         public static Object Instantiate(Object original) { return Engine.Instantiate(original, null, null); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Instantiate(original, position, rotation); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Instantiate(original, null, null); }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Engine.Instantiate(original, position, rotation); }
 
         public static Object[] FindObjectsOfType(Type type)
         {
@@ -78,6 +79,7 @@ namespace UnityEngine
             m_transform.m_gameObject = this;
             m_components.Add(m_transform);
             Engine.Register(this);
+            Engine.UpdateActivation(this, false);
             foreach (var t in components)
                 if (t != typeof(RectTransform)) AddComponent(t);
         }
@@ -155,6 +157,7 @@ namespace UnityEngine
     public class Component : Object
     {
         [NonSerialized] internal GameObject m_gameObject;
+        [NonSerialized] internal bool m_dying;
 
         public GameObject gameObject { get { return m_gameObject; } }
         public Transform transform { get { return m_gameObject.m_transform; } }
