@@ -60,13 +60,16 @@ public static class Prefabs
             new PrefabManager.ItemInfo { m_name = "Shotgun", m_prefab = Weapon("Shotgun", 6, 0.8f, 100f) },
         } }); } }
 
-    /// <summary>Bones at a standing body's heights; the head sits above the capsule so sight lines leave it.</summary>
-    static void Bones(Animator anim)
+    /// <summary>
+    /// A humanoid skeleton: spine, chest, then head and right hand under the chest, so turning the
+    /// spine and chest turns the weapon. The head sits above the capsule so sight lines leave it.
+    /// </summary>
+    static void Bones(Transform root)
     {
-        anim.GetBoneTransform(HumanBodyBones.Spine).localPosition = new Vector3(0, 1.1f, 0);
-        anim.GetBoneTransform(HumanBodyBones.Chest).localPosition = new Vector3(0, 1.3f, 0);
-        anim.GetBoneTransform(HumanBodyBones.Head).localPosition = new Vector3(0, 1.7f, 0);
-        anim.GetBoneTransform(HumanBodyBones.RightHand).localPosition = new Vector3(0.35f, 1.2f, 0.3f);
+        var spine = Obj("Spine", root, 0, 1.1f, 0).transform;
+        var chest = Obj("Chest", spine, 0, 0.2f, 0).transform;
+        Obj("Head", chest, 0, 0.4f, 0);
+        Obj("RightHand", chest, 0.35f, -0.1f, 0.3f);
     }
 
     /// <summary>The body every character shares: capsule, animator, movement, stats, events and fraction.</summary>
@@ -76,7 +79,8 @@ public static class Prefabs
         go.tag = "Human";
         go.layer = CharacterLayer;
         go.Add<CharacterController>(c => { c.center = new Vector3(0, 0.8f, 0); c.radius = 0.3f; c.height = 1.6f; });
-        Bones(go.Add<Animator>(a => { a.layerCount = layers; a.applyRootMotion = true; }));
+        go.Add<Animator>(a => { a.layerCount = layers; a.applyRootMotion = true; });
+        Bones(go.transform);
         go.Add<Movement>();
         go.Add<HumanStats>(s => { s.hp.m_value = 100; s.hp.m_maxvalue = 100; });
         go.Add<EventActor>(e => e.m_raycastMask = 1);

@@ -51,14 +51,24 @@ namespace UnityEngine
         /// <summary>Host: the root motion of the next frame.</summary>
         public void SetRootMotion(Vector3 delta) { m_nextDelta = delta; }
 
-        /// <summary>A child transform named after the bone, made on first use.</summary>
+        /// <summary>The transform named after the bone in the hierarchy, else a child made on first use.</summary>
         public Transform GetBoneTransform(HumanBodyBones bone)
         {
-            var t = transform.FindChild(bone.ToString());
+            var t = FindBone(transform, bone.ToString());
             if (t != null) return t;
             t = new GameObject(bone.ToString()).transform;
             t.SetParent(transform, false);
             return t;
+        }
+
+        static Transform FindBone(Transform parent, string name)
+        {
+            foreach (var child in parent.m_children)
+            {
+                var t = child.name == name ? child : FindBone(child, name);
+                if (t != null) return t;
+            }
+            return null;
         }
         public void SetBoneLocalRotation(HumanBodyBones bone, Quaternion rotation) { GetBoneTransform(bone).localRotation = rotation; }
         public void SetIKPosition(AvatarIKGoal goal, Vector3 position) { m_ikPositions[goal] = position; }
