@@ -104,6 +104,15 @@ public class JobTests
         var soldier = HumanInput.m_singleton.GetComponent<SoldierController>();
         Assert.Equal("AK", ((Weapon)soldier.m_items[soldier.weaponItem]).m_name);
 
+        // A new run reads the bought flag and the money back from the PlayerPrefs file.
+        PlayerPrefs.Save();
+        PlayerPrefs.DeleteAll();
+        PlayerPrefs.Reload();
+        Shop.mainShop.items[0].bought = false;
+        Shop.mainShop.Load();
+        Assert.True(Shop.mainShop.items[0].bought);
+        Assert.Equal(500, Shop.money);
+
         var bought = new List<string>();
         Shop.ForEachBought("Rifles", item => bought.Add(item.name));
         Assert.Equal(new[] { "AK" }, bought);
