@@ -40,7 +40,7 @@ namespace UnityEngine
     {
         public Vector3 velocity, angularVelocity, centerOfMass;
         public float mass = 1f, drag, maxAngularVelocity = 7f;
-        public bool freezeRotation, isKinematic;
+        public bool freezeRotation;
         public void AddForceAtPosition(Vector3 force, Vector3 position) { }
         public void AddRelativeTorque(Vector3 torque) { }
     }
@@ -53,9 +53,8 @@ namespace UnityEngine
 
     public struct WheelHit
     {
-        public Vector3 point, normal;
+        public Vector3 point;
         public float force, forwardSlip, sidewaysSlip;
-        public Collider collider;
     }
 
     /// <summary>Holds its values; rpm and the ground hit are set by the host.</summary>

@@ -131,11 +131,10 @@ namespace UnityEngine
         public AudioClip clip;
         public float pitch = 1f, minDistance = 1f, spatialBlend;
         public bool loop;
-        [NonSerialized] public bool isPlaying;
 
         /// <summary>Clamped to 0..1, as Unity does.</summary>
         public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
-        public void Play() { isPlaying = true; }
+        public void Play() { }
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
     }
 
@@ -179,9 +178,8 @@ namespace UnityEngine
 
     public class Animation : Behaviour
     {
-        [NonSerialized] public bool isPlaying;
-        public bool Play() { isPlaying = true; return true; }
-        public void Rewind() { isPlaying = false; }
+        public bool Play() { return true; }
+        public void Rewind() { }
     }
 
     public class Camera : Behaviour

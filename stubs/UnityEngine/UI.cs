@@ -14,7 +14,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] readonly List<UnityAction> m_calls = new List<UnityAction>();
         public void AddListener(UnityAction call) { m_calls.Add(call); }
-        public void RemoveAllListeners() { m_calls.Clear(); }
         public void Invoke() { foreach (var c in m_calls.ToArray()) c(); }
     }
 
@@ -23,7 +22,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] readonly List<UnityAction<T0>> m_calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { m_calls.Add(call); }
-        public void RemoveAllListeners() { m_calls.Clear(); }
         public void Invoke(T0 arg0) { foreach (var c in m_calls.ToArray()) c(arg0); }
     }
 }
@@ -43,10 +41,7 @@ namespace UnityEngine.UI
     using UnityEngine.Events;
     using UnityEngine.EventSystems;
 
-    public class Graphic : UIBehaviour
-    {
-        public Color color = Color.white;
-    }
+    public class Graphic : UIBehaviour { }
 
     public class Text : Graphic
     {
@@ -60,10 +55,7 @@ namespace UnityEngine.UI
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
     }
 
-    public class Selectable : UIBehaviour
-    {
-        public bool interactable = true;
-    }
+    public class Selectable : UIBehaviour { }
 
     public class Button : Selectable
     {
