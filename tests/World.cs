@@ -55,16 +55,6 @@ public static class World
     public static T Get<T>(string path) { return Find(path).GetComponent<T>(); }
     public static T[] All<T>() where T : Object { return Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 
-    public static T Private<T>(object target, string field)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            if (f != null) return (T)f.GetValue(target);
-        }
-        throw new MissingFieldException(field);
-    }
-
     /// <summary>What the game prints while action runs.</summary>
     public static string Output(Action action)
     {
