@@ -219,7 +219,7 @@ public static class Prefabs
             var go = UI("EnumOrSwitch", null);
             go.Add<Button>();
             var dd = UI("Dropdown", go.transform).Add<Dropdown>();
-            Label(dd.transform, "Label");
+            dd.captionText = Label(dd.transform, "Label");
             Label(go.transform, "Text");
             Img(go.transform, "Image");
             return go;

@@ -25,7 +25,9 @@ public static class Program
         while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
         {
             if (line.Trim() == "quit") break;
-            if (line.Trim().Length > 0) Console.WriteLine(Run(line.Trim()));
+            if (line.Trim().Length == 0) continue;
+            try { Console.WriteLine(Run(line.Trim())); }
+            catch (Exception e) { Debug.LogException(e); }
         }
         Host.Quit();
     }
@@ -91,7 +93,9 @@ public static class Program
                 go.GetComponent<Animator>().SetFloat(a[2], F(a[3]));
                 return "ok";
             case "move":
-                go.GetComponent<Animator>().SetRootMotion(new Vector3(F(a[2]), F(a[3]), F(a[4])));
+                var delta = new Vector3(F(a[2]), F(a[3]), F(a[4]));
+                if (go.GetComponent<Animator>() != null) go.GetComponent<Animator>().SetRootMotion(delta);
+                else go.transform.position += delta;
                 return "ok";
             case "velocity":
                 go.GetComponent<Rigidbody>().velocity = new Vector3(F(a[2]), F(a[3]), F(a[4]));

@@ -64,14 +64,15 @@ public class JobTests
         Assert.Equal(0.8f, settings.GetFloat("Volume"));
         Assert.True(settings.GetBool("Music"));
         Assert.Equal(1, settings.GetEnum("Language"));
+        Assert.Equal("Russian", Get<Text>(root + "Language/Language/Label").text);
         Assert.Equal("Neo", settings.GetString("Nickname"));
         Assert.Same(Find(root + "Reset").GetComponent<Button>(), settings.GetSwitch("Reset"));
         Assert.Equal("Reset progress", Get<Text>(root + "Reset/Text").text);
 
-        // Destroying the viewer saves; the next run reads the file back.
-        Object.Destroy(Find("Canvas/SettingsPanel/Settings"));
-        Host.Frames(1);
-        PlayerPrefs.Save();
+        // Quitting destroys the viewer, which saves; the next run reads the file back.
+        Run("click Canvas/SettingsPanel/Apply");
+        Run("click Canvas/MainMenuPanel/Exit");
+        Host.Quit();
         PlayerPrefs.DeleteAll();
         PlayerPrefs.Reload();
         Menu(keepPrefs: true);
@@ -203,8 +204,7 @@ public class JobTests
         Host.Frames(1);
         Assert.Equal(1000, Shop.money);
 
-        Object.Destroy(soldier.gameObject);
-        Host.Frames(1);
+        Host.Quit();
         Assert.Equal(1, PlayerPrefs.GetInt("weaponCount"));
         Assert.Equal(0, PlayerPrefs.GetInt("weapon0Ammo"));
     }

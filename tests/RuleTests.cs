@@ -152,7 +152,9 @@ public class RuleTests
         car.currentGear = 2;
         car.Sceplenie = 0;
         car.Gaz = 1;
-        car.RearLeftWheelCollider.rpm = car.RearRightWheelCollider.rpm = 200;
+        // Wheel rpm follows the body: 60 v / (2 pi r).
+        System.Action<float> rpm = r => car.GetComponent<Rigidbody>().velocity = car.transform.forward * (r * 2 * Mathf.PI * 0.35f / 60);
+        rpm(200);
         Host.Frames(20);
         Assert.Equal(200 * 3.6f * 4f, car.EngineRPM, 1);
         Assert.True(car.changingGear);
@@ -164,14 +166,14 @@ public class RuleTests
         Host.Frames(60);
         Assert.Equal(3, car.currentGear);
 
-        car.RearLeftWheelCollider.rpm = car.RearRightWheelCollider.rpm = 50;
+        rpm(50);
         Host.Frames(40);
         Assert.Equal(2, car.currentGear);
         Host.Frames(40);
         Assert.Equal(2, car.currentGear);
 
         // A slipping clutch lets the free-running RPM lead and wears away; braking in gear engages it.
-        car.RearLeftWheelCollider.rpm = car.RearRightWheelCollider.rpm = 0;
+        rpm(0);
         car.Sceplenie = 1;
         Host.Frames(10);
         Assert.InRange(car.Sceplenie, 0.0001f, 0.99f);
@@ -203,7 +205,7 @@ public class RuleTests
         Assert.Equal(CarControl.WheelType.AWD, car._wheelTypeChoise);
         car.AWDFWD();
         Assert.Equal(CarControl.WheelType.RWD, car._wheelTypeChoise);
-        car.FrontLeftWheelCollider.rpm = 5;
+        Run("velocity ParkedCar 0 0 0.5");
         car.AWDFWD();
         Assert.Equal(CarControl.WheelType.RWD, car._wheelTypeChoise);
 

@@ -384,11 +384,13 @@ namespace UnityEngine
         }
         /// <summary>Destroys every object (OnDestroy included) and resets time and input.</summary>
         public static void Reset() { Engine.Reset(); }
+        /// <summary>As the player quits: OnApplicationQuit, every object destroyed (OnDisable, OnDestroy), PlayerPrefs saved.</summary>
         public static void Quit()
         {
             foreach (var go in Engine.LiveObjects().ToArray())
                 foreach (var c in go.m_components.ToArray())
                     if (c is MonoBehaviour mb && mb.m_awoken) Engine.Call(mb, "OnApplicationQuit", false, null);
+            foreach (var go in Engine.LiveObjects().Where(g => g.transform.parent == null).ToArray()) Engine.DestroyNow(go);
             PlayerPrefs.Save();
         }
         public static void PressKey(KeyCode key) { Input.s_keysDown.Add(key); }

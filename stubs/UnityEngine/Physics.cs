@@ -57,7 +57,7 @@ namespace UnityEngine
         public float force, forwardSlip, sidewaysSlip;
     }
 
-    /// <summary>Holds its values; rpm and the ground hit are set by the host.</summary>
+    /// <summary>Holds its values; rpm follows the body's velocity along the wheel's forward; the ground hit is set by the host.</summary>
     public class WheelCollider : Collider
     {
         public Vector3 center;
@@ -65,7 +65,7 @@ namespace UnityEngine
         public float motorTorque, brakeTorque, steerAngle;
         public JointSpring suspensionSpring;
         public WheelFrictionCurve forwardFriction, sidewaysFriction;
-        public float rpm { get; set; }
+        public float rpm { get { var rb = attachedRigidbody; return rb == null ? 0f : 60f * Vector3.Dot(rb.velocity, transform.forward) / (2f * Mathf.PI * radius); } }
         [NonSerialized] public bool m_grounded;
         [NonSerialized] public WheelHit m_groundHit;
 
@@ -151,17 +151,20 @@ namespace UnityEngine
             return d < 1e-12f ? a : a + ab * Mathf.Clamp01(Vector3.Dot(p - a, ab) / d);
         }
 
+        /// <summary>A ray that starts inside or on a collider's surface (within this margin) does not report it.</summary>
+        const float Inside = 1e-4f;
+
         static float RaySphere(Vector3 o, Vector3 d, Vector3 c, float r)
         {
             Vector3 oc = o - c;
             float b = Vector3.Dot(oc, d), k = Vector3.Dot(oc, oc) - r * r, h = b * b - k;
-            if (k < 0f || h < 0f) return -1f;
+            if (k <= Inside || h < 0f) return -1f;
             return -b - (float)Math.Sqrt(h);
         }
 
         static float RayCapsule(Vector3 o, Vector3 d, Vector3 pa, Vector3 pb, float r)
         {
-            if ((o - ClosestOnSegment(pa, pb, o)).sqrMagnitude < r * r) return -1f;
+            if ((o - ClosestOnSegment(pa, pb, o)).sqrMagnitude - r * r <= Inside) return -1f;
             float best = -1f;
             Vector3 ba = pb - pa, oa = o - pa;
             float baba = Vector3.Dot(ba, ba), bard = Vector3.Dot(ba, d), baoa = Vector3.Dot(ba, oa);
@@ -203,7 +206,7 @@ namespace UnityEngine
             Vector3 n = Vector3.zero;
             n[axis] = sign / s[axis];
             normal = t.TransformDirection(n).normalized;
-            return tmin <= tmax && tmin >= 0f ? tmin : -1f;
+            return tmin <= tmax && tmin > Inside ? tmin : -1f;
         }
 
         static bool Cast(Vector3 origin, Vector3 dir, float maxDistance, int mask, QueryTriggerInteraction q, float radius, out RaycastHit hit)

@@ -98,8 +98,9 @@ namespace UnityEngine.UI
         [SerializeField] int m_Value;
         public List<OptionData> options = new List<OptionData>();
         public DropdownEvent onValueChanged = new DropdownEvent();
+        public Text captionText;
 
-        /// <summary>Clamped to the options; onValueChanged runs when the value changes.</summary>
+        /// <summary>Clamped to the options; the caption shows the chosen option, and onValueChanged runs when the value changes.</summary>
         public int value
         {
             get { return m_Value; }
@@ -107,6 +108,7 @@ namespace UnityEngine.UI
             {
                 if (value == m_Value || options.Count == 0) return;
                 m_Value = Mathf.Clamp(value, 0, options.Count - 1);
+                if (captionText != null) captionText.text = options[m_Value].text;
                 onValueChanged.Invoke(m_Value);
             }
         }
