@@ -55,7 +55,7 @@ public class TrafficSpawner : MonoBehaviour {
 
                 // At most one spawn per point per pass, since the loop stops when points run out
                 // before dif is reached. Spawns are spread over frames by the yield.
-                for (var i = 0; i < dif && points.Count > 0; i++)
+                for (var i = 0; i < dif && i < points.Count; i++)
                 {
                     var go = SpawnRandom(points[i%points.Count]);
                     go.SendMessage("OnTrafficSpawn", SendMessageOptions.DontRequireReceiver);

@@ -39,13 +39,13 @@ public class Weapon : MonoBehaviour, iInventoryItem {
     private void Awake() {
         _localpos = transform.localPosition;
         _localrot = transform.localRotation;
+        // Starts with a full clip.
+        m_ammos = m_clipsize;
     }
     private void Start() {
         _anim = GetComponent<Animation>();
         _audioSource = GetComponent<AudioSource>();
         _shotClip = _audioSource.clip;
-        // Starts with a full clip.
-        m_ammos = m_clipsize;
     }
     
     /// <summary>
@@ -132,7 +132,7 @@ public class Weapon : MonoBehaviour, iInventoryItem {
         if (_anim)
             _anim.Rewind();
         var controller = human.GetComponent<SoldierController>();
-        controller.weapon = null;
+        if (controller.weapon == this) controller.weapon = null;
         gameObject.SetActive(false);
     }
 

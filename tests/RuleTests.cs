@@ -307,4 +307,61 @@ public class RuleTests
         guard.SendMessage("Shot", player);
         Assert.False(guard.GetComponent<AttackingAI>().enabled);
     }
+
+    [Fact]
+    public void WeaponsKeepSavedAmmoAndAPickupLeavesTheHeldWeapon()
+    {
+        World.New();
+        PlayerPrefs.SetInt("weaponCount", 1);
+        PlayerPrefs.SetString("weapon0", "M9");
+        PlayerPrefs.SetInt("weapon0Ammo", 5);
+        PlayerPrefs.SetInt("weapon0Clips", 3);
+        City(keepPrefs: true);
+        var soldier = HumanInput.m_singleton.GetComponent<SoldierController>();
+        Run("key E");
+        Host.Frames(2);
+        Assert.Equal("5/36", soldier.weapon.AmmoCount);
+
+        // Walking onto a dropped weapon while armed keeps the weapon in hand.
+        var held = soldier.weapon;
+        Object.Instantiate(PrefabManager.singleton["Weapons"]["AK"].m_prefab).GetComponent<Weapon>().Drop(soldier);
+        Host.Frames(2);
+        Assert.Equal(2, soldier.m_items.Count);
+        Assert.Same(held, soldier.weapon);
+        Run("button Fire on");
+        Run("param Player AimIK 1");
+        Host.Frames(2);
+        Assert.Equal(4, held.m_ammos);
+
+        // A weapon never drawn is saved with its full clip.
+        Host.Quit();
+        Assert.Equal(30, PlayerPrefs.GetInt("weapon1Ammo"));
+    }
+
+    [Fact]
+    public void SpawnerUsesEachFreePointOncePerPass()
+    {
+        City();
+        Build.Obj("MoreCars").Add<TrafficSpawner>(s => {
+            s.m_prefabs = new[] { Prefabs.Car }; s.m_pointset = "CarTraffic"; s.m_spawnGroup = 0;
+            s.m_count = 20; s.m_mindist = 15; s.m_maxdist = 80; s.m_updatetime = 30;
+        });
+        var before = All<CarControl>().Length;
+        Host.Frames(560);
+        var spawned = All<CarControl>().Skip(before).Select(c => c.transform.position).ToList();
+        Assert.NotEmpty(spawned);
+        Assert.True(spawned.Count < 8);
+        Assert.Equal(spawned.Count, spawned.Distinct().Count());
+    }
+
+    [Fact]
+    public void RunningAwayPicksTheBestPointWhenEveryScoreIsNegative()
+    {
+        City();
+        var civil = (GameObject)Object.Instantiate(Prefabs.Civilian, new Vector3(-28.9f, 0, -22f), Quaternion.identity);
+        var away = civil.GetComponent<RunningAwayAI>();
+        away.enabled = true;
+        away.runFrom = new Vector3(-25.9f, 0, -22f);
+        Assert.Equal(new Vector3(-30, 0, 30), civil.GetComponent<NavMeshAgent>().destination);
+    }
 }

@@ -45,14 +45,14 @@ public class RunningAwayAI : MonoBehaviour {
     }
 
     void SetDestination() {
-        float dist = 0.0f;
+        float dist = float.MinValue;
         PointSet.Point best = new PointSet.Point();
         foreach (var p in _pset.m_points) {
             // e.g. a point 20 away at 15 degrees off the away direction scores 5; a point straight
             // back toward the threat loses up to 180.
             float curdist = Vector3.Distance(p.m_pos, transform.position) - Vector3.Angle(p.m_pos - transform.position, transform.position - _runFrom);
-            // Starting from 0, points with a negative score are never chosen; if none qualify,
-            // best stays a default Point.
+            // Starting from the lowest possible score, the best-scoring point is always chosen,
+            // even when every score is negative.
             if (curdist >= dist) {
                 dist = curdist;
                 best = p;
