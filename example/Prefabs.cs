@@ -16,7 +16,9 @@ public static class Prefabs
     public static GameObject Bullet { get { return _bullet ?? (_bullet = Host.Prefab(() => {
         var go = Obj("Bullet");
         go.layer = 2;
-        go.Add<Projectile>(p => p.destroy_time = 1f);
+        // The hit effect is a blank placeholder: the particle art is not here.
+        var effect = Host.Prefab(() => Obj("HitEffect"));
+        go.Add<Projectile>(p => { p.destroy_time = 1f; p.hit_effect = effect; });
         return go;
     })); } }
 
@@ -89,10 +91,17 @@ public static class Prefabs
         return go;
     }
 
-    /// <summary>A soldier body: weapon hand, aim and the soldier controller on top of Human.</summary>
+    /// <summary>A soldier body: animator states, weapon hand, aim and the soldier controller on top of Human.</summary>
     public static GameObject Soldier(string name, Vector3 pos, int fraction, string weapon)
     {
         var go = Human(name, null, pos, fraction, 3);
+        // The soldier controller asset's states and their behaviours; the host's `state` command moves between them.
+        var anim = go.GetComponent<Animator>();
+        anim.AddState("Locomotion");
+        anim.AddState("Aim", new AimOrient { m_param = "AimIK", m_leave_transition = "AimToMove", m_moveorient_on_leave = true });
+        anim.AddState("Reload", new ParameterSetter {
+            bools = new[] { new ParameterSetter.BoolValue { name = "Reload", value = false } },
+            floats = new ParameterSetter.FloatValue[0] });
         go.Add<AimIK>();
         go.Add<SoldierController>(s => s.m_spawnWithWpn = weapon);
         return go;

@@ -97,6 +97,9 @@ public static class Program
                 if (go.GetComponent<Animator>() != null) go.GetComponent<Animator>().SetRootMotion(delta);
                 else go.transform.position += delta;
                 return "ok";
+            case "state":
+                go.GetComponent<Animator>().SetState(a[2], a.Length > 3 ? a[3] : null);
+                return "ok";
             case "velocity":
                 go.GetComponent<Rigidbody>().velocity = new Vector3(F(a[2]), F(a[3]), F(a[4]));
                 return "ok";

@@ -58,7 +58,7 @@ public static class Scenes
         var settings = UI("SettingsPanel", canvas.transform, false);
         var viewer = UI("Settings", settings.transform);
         viewer.Add<SettingsViewer>(v => v.selectedSettings = new List<string> { "Quality", "Volume", "Music", "Language", "Nickname", "Reset" });
-        canvas.Add<MainMenu>(m => {
+        var menu = canvas.Add<MainMenu>(m => {
             m.mainMenuPanel = main;
             m.settingsPanel = settings;
             m.m_StartGameBtn = Btn(main.transform, "Start", "Start");
@@ -67,6 +67,12 @@ public static class Scenes
             m.m_ApplySettingBtn = Btn(settings.transform, "Apply", "Apply");
             m.m_LoadText = Label(canvas.transform, "LoadText");
             m.m_LoadText.gameObject.SetActive(false);
+        });
+        canvas.Add<AllPanels>(a => a.panels = new List<AllPanels.Panel> {
+            new AllPanels.Panel { panel = main, friends = new List<int>(),
+                refs = new List<AllPanels.Panel.Reference> { new AllPanels.Panel.Reference { to = 1, btn = menu.m_SettingBtn } } },
+            new AllPanels.Panel { panel = settings, friends = new List<int>(),
+                refs = new List<AllPanels.Panel.Reference> { new AllPanels.Panel.Reference { to = 0, btn = menu.m_ApplySettingBtn } } },
         });
     }
 
@@ -98,6 +104,31 @@ public static class Scenes
         {
             set.m_points.Add(Point(loop[i, 0], loop[i, 1]));
             set.m_joints.Add(new PointSet.Joint { m_from = i, m_to = (i + 1) % 8 });
+        }
+    }
+
+    /// <summary>
+    /// The editor's relation table, written where Resources/Relations.bytes is absent: Guard (2) and
+    /// Player (1) are enemies both ways, the rest Neutral.
+    /// </summary>
+    static void RelationTable(AllFractions fractions)
+    {
+        if (System.IO.File.Exists(Application.dataPath + "/Resources/Relations.bytes")) return;
+        fractions.m_relations = new AllFractions.Relation[3, 3];
+        fractions.m_relations[1, 2] = fractions.m_relations[2, 1] = AllFractions.Relation.Enemy;
+        fractions.Serialize();
+    }
+
+    /// <summary>The guard's patrol: a square loop of 4 points, over 80 from the player's start.</summary>
+    static void GuardPatrol()
+    {
+        var set = Obj("GuardPatrol").Add<PointSet>(s => s.m_setname = "GuardPatrol");
+        float[,] loop = { { 60, 60 }, { 75, 60 }, { 75, 75 }, { 60, 75 } };
+        for (int i = 0; i < 4; i++)
+        {
+            set.m_points.Add(Point(loop[i, 0], loop[i, 1]));
+            set.m_joints.Add(new PointSet.Joint { m_from = i, m_to = (i + 1) % 4 });
+            set.m_joints.Add(new PointSet.Joint { m_from = (i + 1) % 4, m_to = i });
         }
     }
 
@@ -157,10 +188,12 @@ public static class Scenes
             Prefabs.Weapons,
             new PrefabManager.PrefabSet { m_name = "Other", m_list = new List<PrefabManager.ItemInfo> { new PrefabManager.ItemInfo { m_name = "Dollar", m_prefab = Prefabs.Dollar } } },
         });
-        Obj("Fractions").Add<AllFractions>(f => f.m_fractions = new List<AllFractions.Fraction> {
+        var fractions = Obj("Fractions").Add<AllFractions>(f => f.m_fractions = new List<AllFractions.Fraction> {
             new AllFractions.Fraction { m_name = "Civil" }, new AllFractions.Fraction { m_name = "Player" }, new AllFractions.Fraction { m_name = "Guard" } });
+        RelationTable(fractions);
         HumanWander();
         CarTraffic();
+        GuardPatrol();
 
         Box(Obj("Ground"), new Vector3(0, -0.5f, 0), new Vector3(400, 1, 400));
         Box(Obj("House1", null, 22, 0, 8), new Vector3(0, 5, 0), new Vector3(8, 10, 8));
@@ -182,7 +215,8 @@ public static class Scenes
         player.Add<HumanUI>();
         var trafic = Obj("Trafic", player.transform).Add<Trafic>(t => t.HelCo = 2);
         var roads = new Transform[6];
-        for (int i = 0; i < roads.Length; i++) roads[i] = Obj("RoadPoint" + i, null, -40, 0, -40 + 16 * i).transform;
+        // A road down the middle; RoadPoint3 lies 4.5 from the parked car.
+        for (int i = 0; i < roads.Length; i++) roads[i] = Obj("RoadPoint" + i, null, 0, 0, -40 + 16 * i).transform;
         for (int i = 0; i < roads.Length; i++)
         {
             var prev = roads[System.Math.Max(i - 1, 0)];
@@ -191,9 +225,10 @@ public static class Scenes
         }
         trafic.RP = roads;
 
-        var guard = Prefabs.Soldier("Guard", new Vector3(15, 0, 15), 2, "M9");
+        // Beyond the guard's sight (30) from the player's start, so the city starts calm.
+        var guard = Prefabs.Soldier("Guard", new Vector3(60, 0, 60), 2, "M9");
         guard.Add<NavMeshAgent>(a => a.speed = 3f);
-        guard.Add<PointWanderingAI>();
+        guard.Add<PointWanderingAI>(w => Private(w, "_pointsetname", "GuardPatrol"));
         guard.Add<AttackingAI>();
         guard.Add<GuardianAI>();
 

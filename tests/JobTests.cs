@@ -260,6 +260,9 @@ public class JobTests
         Assert.Equal(Weapon.ShootResut.Done, weapon.Shoot(null));
         Host.Frames(3);
         Assert.Equal(0f, stats.hp.m_value);
+        var effect = Find("HitEffect(Clone)").transform;
+        Assert.True(Vector3.Distance(new Vector3(0, 1.05f, 29.7f), effect.position) < 1e-4f);
+        Assert.True(Vector3.Distance(-Vector3.forward, effect.forward) < 1e-4f);
         Assert.False(civil.GetComponent<CharacterController>().enabled);
         Assert.False(civil.GetComponent<CivilController>().enabled);
         Assert.False(stats.enabled);
@@ -274,6 +277,8 @@ public class JobTests
         Host.Frames(3);
         Assert.Equal(200 - 50, car.HP);
         Assert.True(car.UpNet);
+        Host.Frames(50);
+        Assert.Null(Find("HitEffect(Clone)"));
     }
 
     class KillCounter : MonoBehaviour
@@ -339,15 +344,14 @@ public class JobTests
         Find("Follower").GetComponent<FractionGO>().m_fraction = 0;
         var attack = guard.GetComponent<AttackingAI>();
         var player = HumanInput.m_singleton.GetComponent<SoldierController>();
+        Host.Frames(60);
         Assert.False(attack.enabled);
-        AllFractions.singleton.m_relations[2, 1] = AllFractions.Relation.Enemy;
-        player.transform.position = guard.transform.position + new Vector3(0, 0, 10);
+        Run("move Player 45 0 45");
         Host.Frames(60);
         Assert.True(attack.enabled);
         Assert.Same(player, attack.m_target);
         Assert.Equal("RangedCombat", guard.GetComponent<SoldierController>().state);
 
-        AllFractions.singleton.m_relations[2, 1] = AllFractions.Relation.Neutral;
         player.transform.position = guard.transform.position + new Vector3(0, 0, 60);
         Host.Frames(60);
         Assert.False(attack.enabled);
@@ -380,14 +384,16 @@ public class JobTests
         City();
         var all = AllFractions.singleton;
         Assert.True(System.IO.File.Exists(Relations));
-        Assert.Equal(AllFractions.Relation.Neutral, all.m_relations[2, 1]);
+        Assert.Equal(AllFractions.Relation.Enemy, all.m_relations[2, 1]);
+        Assert.Equal(AllFractions.Relation.Enemy, all.m_relations[1, 2]);
+        Assert.Equal(AllFractions.Relation.Neutral, all.m_relations[0, 2]);
         Assert.Equal(2, all["Guard"].m_number);
         Assert.Null(all["Nobody"]);
-        all.m_relations[2, 1] = AllFractions.Relation.Enemy;
+        all.m_relations[2, 1] = AllFractions.Relation.Friendly;
         all.Serialize();
         all.m_relations = null;
         all.TryToLoad();
-        Assert.Equal(AllFractions.Relation.Enemy, Find("Guard").GetComponent<FractionGO>().RelationWith(Find("Player").GetComponent<FractionGO>()));
+        Assert.Equal(AllFractions.Relation.Friendly, Find("Guard").GetComponent<FractionGO>().RelationWith(Find("Player").GetComponent<FractionGO>()));
 
         var a = HumanInput.m_singleton.GetComponent<EventActor>();
         var b = Find("Follower").GetComponent<EventActor>();
@@ -547,44 +553,36 @@ public class JobTests
         City();
         var trafic = HumanInput.m_singleton.GetComponentInChildren<Trafic>();
         var car = Find("ParkedCar");
-        car.transform.position = new Vector3(0, 0, 80);
-        var wall = Build.Obj("Wall", null, 0, 0, 60);
-        Build.Box(wall, Vector3.zero, new Vector3(20, 20, 1));
+        var road = Get<RoadPoint>("RoadPoint3");
+        Assert.True(road.Riad);
+
+        // In plain view 64 away the car stays; behind a wall it is disabled after 15 s.
+        Run("move Player 4 0 70");
+        Host.Frames(800);
+        Assert.True(car.activeSelf);
+        Build.Box(Build.Obj("Wall", null, 4, 0, 40), Vector3.zero, new Vector3(20, 20, 1));
         Host.Frames(700);
         Assert.True(car.activeSelf);
         Host.Frames(60);
         Assert.False(car.activeSelf);
         Assert.True(trafic.CARTimer[0] > 15f);
-
-        var road = Find("RoadPoint0").GetComponent<RoadPoint>();
-        car.SetActive(true);
-        trafic.CARTimer[0] = 0;
-        Object.Destroy(wall);
-        car.transform.position = road.transform.position + Vector3.right * 5;
-        Host.Frames(2);
-        Assert.True(road.Riad);
+        Assert.False(road.Riad);
     }
 
     [Fact]
     public void J17_Panels()
     {
-        World.New();
-        var root = new GameObject("Panels");
-        var a = new GameObject("A");
-        var b = new GameObject("B");
-        var c = new GameObject("C");
-        var btn = new GameObject("ToB").AddComponent<Button>();
-        var panels = root.AddComponent<AllPanels>();
-        panels.panels = new List<AllPanels.Panel> {
-            new AllPanels.Panel { panel = a, refs = new List<AllPanels.Panel.Reference> { new AllPanels.Panel.Reference { to = 1, btn = btn } }, friends = new List<int>() },
-            new AllPanels.Panel { panel = b, refs = new List<AllPanels.Panel.Reference>(), friends = new List<int> { 2 } },
-            new AllPanels.Panel { panel = c, refs = new List<AllPanels.Panel.Reference>(), friends = new List<int>() },
-        };
-        Host.Frames(1);
-        btn.onClick.Invoke();
-        Assert.False(a.activeSelf);
-        Assert.True(b.activeSelf);
-        Assert.True(c.activeSelf);
+        Menu();
+        var panels = Get<AllPanels>("Canvas");
+        Assert.Same(panels, AllPanels.singleton);
+        // The settings panel's friend shows with it, so the main panel stays only if AllPanels switched.
+        panels.panels[1].friends.Add(0);
+        Run("click Canvas/MainMenuPanel/SettingsBtn");
+        Assert.True(Find("Canvas/SettingsPanel").activeSelf);
+        Assert.True(Find("Canvas/MainMenuPanel").activeSelf);
+        Run("click Canvas/SettingsPanel/Apply");
+        Assert.True(Find("Canvas/MainMenuPanel").activeSelf);
+        Assert.False(Find("Canvas/SettingsPanel").activeSelf);
 
         var second = new GameObject("Panels2").AddComponent<AllPanels>();
         Host.Frames(1);
@@ -634,22 +632,34 @@ public class JobTests
         Assert.Equal(soldier.aim, anim.m_lookAtPosition);
         Assert.Equal(1f, anim.m_ikWeights[AvatarIKGoal.LeftHand]);
 
-        var orient = new AimOrient();
-        orient.m_param = "";
-        player.GetComponent<AimIK>().m_aim = player.transform.position + Vector3.right * 10;
-        orient.OnStateEnter(anim, default(AnimatorStateInfo), 0);
-        orient.OnStateUpdate(anim, default(AnimatorStateInfo), 0);
-        Assert.Equal(7.2f, player.transform.eulerAngles.y, 2);
+        // The aiming state turns the body toward the aim (the camera turned to +x), 360 degrees a second.
+        Run("axis Mouse X 6");
+        Host.Frames(1);
+        Run("axis Mouse X 0");
+        Run("state Player Aim");
+        Host.Frames(1);
+        Assert.Equal(7.2f, player.transform.eulerAngles.y, 1);
+        Run("state Player Locomotion AimToMove");
+        Host.Frames(1);
+        var leave = anim.GetAnimatorTransitionInfo(0);
+        Assert.True(leave.IsUserName("AimToMove") && leave.normalizedTime > 0 && leave.normalizedTime < 1);
+        Assert.Equal("Aim", anim.m_state);
+        Host.Frames(12);
+        Assert.Equal("Locomotion", anim.m_state);
+        float yaw = player.transform.eulerAngles.y;
+        Host.Frames(2);
+        Assert.Equal(yaw, player.transform.eulerAngles.y);
 
-        var setter = new ParameterSetter();
-        setter.bools = new[] { new ParameterSetter.BoolValue { name = "GetInCar", value = true } };
-        setter.floats = new[] { new ParameterSetter.FloatValue { name = "MatchTarget", value = 0.5f } };
-        setter.OnStateExit(anim, default(AnimatorStateInfo), 0);
-        Assert.True(anim.GetBool("GetInCar"));
+        // Leaving the reload state sets Reload back to false.
+        anim.SetBool("Reload", true);
+        Run("state Player Reload");
+        Run("state Player Locomotion");
+        Assert.False(anim.GetBool("Reload"));
 
         var seat = Find("ParkedCar/Seat").GetComponent<CarSeatEnter>();
         player.GetComponent<TargetMatch>().m_target = seat.GetComponent<TargetList>();
         Vector3 start = player.transform.position;
+        Run("param Player MatchTarget 0.5");
         Run("send Player StartMatching 0");
         Host.Frames(1);
         Assert.Equal(Vector3.Lerp(start, seat.GetComponent<TargetList>()[0].position, 0.5f), player.transform.position);

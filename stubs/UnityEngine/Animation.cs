@@ -1,6 +1,6 @@
 // Stand-in for Unity's Animator and NavMesh parts (UnityEngine): an Animator that stores parameters and IK
-// targets and calls OnAnimatorMove/OnAnimatorIK each frame, StateMachineBehaviour's hooks (called by the
-// host or tests), and a NavMeshAgent that walks in a straight line on open ground.
+// targets, calls OnAnimatorMove/OnAnimatorIK each frame, and runs its states' StateMachineBehaviour hooks (the
+// states and transitions are set by the host), and a NavMeshAgent that walks in a straight line on open ground.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,13 +14,18 @@ namespace UnityEngine
 
     public struct AnimatorTransitionInfo
     {
+        internal string m_userName;
         public float normalizedTime;
-        public bool IsUserName(string name) { return false; }
+        public bool IsUserName(string name) { return name != null && name == m_userName; }
     }
 
     public class Animator : Behaviour
     {
-        [NonSerialized] readonly Dictionary<string, object> m_params = new Dictionary<string, object>();
+        [NonSerialized] public readonly Dictionary<string, object> m_params = new Dictionary<string, object>();
+        [NonSerialized] readonly Dictionary<string, StateMachineBehaviour[]> m_states = new Dictionary<string, StateMachineBehaviour[]>();
+        [NonSerialized] string m_defaultState, m_transition, m_transitionTo;
+        [NonSerialized] float m_transitionTime;
+        const float TransitionLength = 0.25f;
         [NonSerialized] Vector3 m_delta, m_nextDelta;
         [NonSerialized] public Vector3 m_lookAtPosition;
         [NonSerialized] public float m_lookAtWeight;
@@ -42,9 +47,39 @@ namespace UnityEngine
         public void SetInteger(string name, int value) { m_params[name] = value; }
         public void SetTrigger(string name) { m_params[name] = true; }
 
-        public void Play(string stateName) { m_state = stateName; }
+        /// <summary>Leaves the current state (OnStateExit) and enters the named one (OnStateEnter).</summary>
+        public void Play(string stateName)
+        {
+            StateMachineBehaviour[] behaviours;
+            if (m_state != null && m_states.TryGetValue(m_state, out behaviours))
+                foreach (var b in behaviours) b.OnStateExit(this, default(AnimatorStateInfo), 0);
+            m_state = stateName;
+            m_transitionTo = null;
+            if (m_states.TryGetValue(stateName, out behaviours))
+                foreach (var b in behaviours) b.OnStateEnter(this, default(AnimatorStateInfo), 0);
+        }
         public void Rebind() { }
-        public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) { return default(AnimatorTransitionInfo); }
+        public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex)
+        {
+            if (m_transitionTo == null) return default(AnimatorTransitionInfo);
+            return new AnimatorTransitionInfo { m_userName = m_transition, normalizedTime = m_transitionTime / TransitionLength };
+        }
+
+        /// <summary>Host: a state of the controller asset with its behaviours; the first added is the default state.</summary>
+        public void AddState(string name, params StateMachineBehaviour[] behaviours)
+        {
+            m_states[name] = behaviours;
+            if (m_defaultState == null) m_defaultState = name;
+        }
+
+        /// <summary>Host: moves to a state, at once or through a named transition of 0.25 s.</summary>
+        public void SetState(string name, string transition)
+        {
+            if (transition == null) { Play(name); return; }
+            m_transition = transition;
+            m_transitionTo = name;
+            m_transitionTime = 0f;
+        }
 
         public Vector3 deltaPosition { get { return m_delta; } }
         public Quaternion deltaRotation { get { return Quaternion.identity; } }
@@ -82,6 +117,11 @@ namespace UnityEngine
         {
             m_delta = m_nextDelta;
             m_nextDelta = Vector3.zero;
+            if (m_state == null && m_defaultState != null) Play(m_defaultState);
+            if (m_transitionTo != null && (m_transitionTime += Time.deltaTime) >= TransitionLength - 1e-4f) Play(m_transitionTo);
+            StateMachineBehaviour[] behaviours;
+            if (m_state != null && m_states.TryGetValue(m_state, out behaviours))
+                foreach (var b in behaviours) b.OnStateUpdate(this, default(AnimatorStateInfo), 0);
             var scripts = gameObject.m_components.OfType<MonoBehaviour>().Where(m => m.m_isLive).ToList();
             var movers = scripts.Where(m => Engine.FindMethod(m.GetType(), "OnAnimatorMove", false) != null).ToList();
             foreach (var m in movers) Engine.Call(m, "OnAnimatorMove", false, null);
