@@ -94,7 +94,8 @@ public static class Program
                 return "ok";
             case "move":
                 var delta = new Vector3(F(a[2]), F(a[3]), F(a[4]));
-                if (go.GetComponent<Animator>() != null) go.GetComponent<Animator>().SetRootMotion(delta);
+                var animator = go.GetComponent<Animator>();
+                if (animator != null) animator.SetRootMotion(delta);
                 else go.transform.position += delta;
                 return "ok";
             case "state":

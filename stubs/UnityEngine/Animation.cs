@@ -50,13 +50,16 @@ namespace UnityEngine
         /// <summary>Leaves the current state (OnStateExit) and enters the named one (OnStateEnter).</summary>
         public void Play(string stateName)
         {
-            StateMachineBehaviour[] behaviours;
-            if (m_state != null && m_states.TryGetValue(m_state, out behaviours))
-                foreach (var b in behaviours) b.OnStateExit(this, default(AnimatorStateInfo), 0);
+            foreach (var b in Behaviours(m_state)) b.OnStateExit(this, default(AnimatorStateInfo), 0);
             m_state = stateName;
             m_transitionTo = null;
-            if (m_states.TryGetValue(stateName, out behaviours))
-                foreach (var b in behaviours) b.OnStateEnter(this, default(AnimatorStateInfo), 0);
+            foreach (var b in Behaviours(m_state)) b.OnStateEnter(this, default(AnimatorStateInfo), 0);
+        }
+
+        StateMachineBehaviour[] Behaviours(string state)
+        {
+            StateMachineBehaviour[] behaviours;
+            return state != null && m_states.TryGetValue(state, out behaviours) ? behaviours : new StateMachineBehaviour[0];
         }
         public void Rebind() { }
         public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex)
@@ -119,9 +122,7 @@ namespace UnityEngine
             m_nextDelta = Vector3.zero;
             if (m_state == null && m_defaultState != null) Play(m_defaultState);
             if (m_transitionTo != null && (m_transitionTime += Time.deltaTime) >= TransitionLength - 1e-4f) Play(m_transitionTo);
-            StateMachineBehaviour[] behaviours;
-            if (m_state != null && m_states.TryGetValue(m_state, out behaviours))
-                foreach (var b in behaviours) b.OnStateUpdate(this, default(AnimatorStateInfo), 0);
+            foreach (var b in Behaviours(m_state)) b.OnStateUpdate(this, default(AnimatorStateInfo), 0);
             var scripts = gameObject.m_components.OfType<MonoBehaviour>().Where(m => m.m_isLive).ToList();
             var movers = scripts.Where(m => Engine.FindMethod(m.GetType(), "OnAnimatorMove", false) != null).ToList();
             foreach (var m in movers) Engine.Call(m, "OnAnimatorMove", false, null);
