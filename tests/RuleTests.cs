@@ -364,4 +364,21 @@ public class RuleTests
         away.runFrom = new Vector3(-25.9f, 0, -22f);
         Assert.Equal(new Vector3(-30, 0, 30), civil.GetComponent<NavMeshAgent>().destination);
     }
+
+    [Fact]
+    public void KeyEAfterTheReturnToCalmDrawsTheWeaponAgain()
+    {
+        City();
+        var soldier = HumanInput.m_singleton.GetComponent<SoldierController>();
+        Run("key E");
+        Host.Frames(300);
+        Assert.Equal(-1, soldier.m_currentItem);
+        Run("key E");
+        Host.Frames(1);
+        Assert.Equal(0, soldier.m_currentItem);
+        Host.Frames(240);
+        Assert.Equal("RangedCombat", soldier.state);
+        Host.Frames(20);
+        Assert.Equal("CivilWander", soldier.state);
+    }
 }

@@ -173,6 +173,7 @@ public class SoldierController : HumanControllerBase {
     public override void UniqueInput() {
         if (Input.GetKeyDown(KeyCode.E)) {
             SetState(state == "RangedCombat" ? "CivilWander" : "RangedCombat");
+            _timeFromShoot = 0.0f;
         }
         if (ETCInput.GetButton("Fire")) {
             if (state == "RangedCombat") Shoot();
