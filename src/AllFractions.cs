@@ -70,9 +70,9 @@ public class AllFractions : MonoBehaviour
 			// Writes under the project's data path, so the saved file is picked up as a resource
 			// on the next load.
 			FileStream mStream = new FileStream(Application.dataPath + "/Resources/Relations.bytes", FileMode.Create);
-			// The stream is flushed but not closed here.
+			// Closing flushes the stream and releases the file.
 			bFormatter.Serialize(mStream, m_relations);
-			mStream.Flush();
+			mStream.Close();
 		}
 		catch (IOException e)
 		{

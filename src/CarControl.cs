@@ -440,11 +440,11 @@ public class CarControl : MonoBehaviour {
         for (int i = 0; i < 4; i++)
             Instantiate(wheelSlipPrefab, transform.position, transform.rotation);
 
-        // Collects every object in the scene with that clone name, not only the four just made. At
-        // least four must be found for the indexing below.
+        // Collects the objects in the scene with that clone name that no wheel holds yet, which are
+        // the four just made.
         foreach (GameObject allObjects in FindObjectsOfType(typeof(GameObject)))
         {
-            if (allObjects.name == wheelSlipPrefabName)
+            if (allObjects.name == wheelSlipPrefabName && allObjects.transform.parent == null)
             {
                 _wheelParticles.Add(allObjects);
             }
@@ -1181,16 +1181,16 @@ public class CarControl : MonoBehaviour {
                         if(Sceplenie > 0.25f)
                         {
                             FrontLeftWheelCollider.motorTorque = torque * (Mathf.Clamp(motorInput * (differantialRatioLeftF), 0, 1) * boostInput) * (PerdatChisloMost) * (PeredatChisloKPP[currentGear]) * (1 * Sceplenie)*Ponig;
-                            FrontRightWheelCollider.motorTorque =  torque * (Mathf.Clamp(motorInput * (differantialRatioLeftF), 0, 1) * boostInput) * (PerdatChisloMost) * (PeredatChisloKPP[currentGear]) * (1 * Sceplenie)*Ponig;
+                            FrontRightWheelCollider.motorTorque =  torque * (Mathf.Clamp(motorInput * (differantialRatioRightF), 0, 1) * boostInput) * (PerdatChisloMost) * (PeredatChisloKPP[currentGear]) * (1 * Sceplenie)*Ponig;
                             RearLeftWheelCollider.motorTorque =  torque * (Mathf.Clamp(motorInput * (differantialRatioLeftR), 0, 1) * boostInput) * (PerdatChisloMost) * (PeredatChisloKPP[currentGear]) * (1 * Sceplenie)*Ponig;
-                            RearRightWheelCollider.motorTorque = torque * (Mathf.Clamp(motorInput * (differantialRatioLeftR), 0, 1) * boostInput) * (PerdatChisloMost) * (PeredatChisloKPP[currentGear])  * (1 * Sceplenie)*Ponig;
+                            RearRightWheelCollider.motorTorque = torque * (Mathf.Clamp(motorInput * (differantialRatioRightR), 0, 1) * boostInput) * (PerdatChisloMost) * (PeredatChisloKPP[currentGear])  * (1 * Sceplenie)*Ponig;
                         }
                         else
                         {
                             FrontLeftWheelCollider.motorTorque =torque * (Mathf.Clamp(motorInput * (differantialRatioLeftF), 0, 1) * boostInput) * (PerdatChisloMost) * (PeredatChisloKPP[currentGear])*Ponig;
-                            FrontRightWheelCollider.motorTorque = torque * (Mathf.Clamp(motorInput * (differantialRatioLeftF), 0, 1) * boostInput) * (PerdatChisloMost)* (PeredatChisloKPP[currentGear])*Ponig;
+                            FrontRightWheelCollider.motorTorque = torque * (Mathf.Clamp(motorInput * (differantialRatioRightF), 0, 1) * boostInput) * (PerdatChisloMost)* (PeredatChisloKPP[currentGear])*Ponig;
                             RearLeftWheelCollider.motorTorque =torque * (Mathf.Clamp(motorInput * (differantialRatioLeftR), 0, 1) * boostInput) * (PerdatChisloMost)* (PeredatChisloKPP[currentGear])*Ponig;
-                            RearRightWheelCollider.motorTorque =torque * (Mathf.Clamp(motorInput * (differantialRatioLeftR), 0, 1) * boostInput) * (PerdatChisloMost)* (PeredatChisloKPP[currentGear])*Ponig;
+                            RearRightWheelCollider.motorTorque =torque * (Mathf.Clamp(motorInput * (differantialRatioRightR), 0, 1) * boostInput) * (PerdatChisloMost)* (PeredatChisloKPP[currentGear])*Ponig;
                         }
                     }
                     else
@@ -1308,9 +1308,10 @@ public class CarControl : MonoBehaviour {
                 if (!reversing)
                 {
                     // Front drive uses neither Sceplenie nor Ponig, unlike the rear and all-wheel
-                    // paths.
-                    FrontLeftWheelCollider.motorTorque = torque * (Mathf.Clamp(motorInput * differantialRatioLeftF, 0, 1) * boostInput) * (PerdatChisloMost) * (PeredatChisloKPP[currentGear]);
-                    FrontRightWheelCollider.motorTorque = torque * (Mathf.Clamp(motorInput * differantialRatioRightF, 0, 1) * boostInput) * (PerdatChisloMost) * (PeredatChisloKPP[currentGear]);
+                    // paths. As there, gear 0 drives backwards and gear 1 does not drive.
+                    float gearSign = currentGear >= 2 ? 1 : (currentGear == 1 ? 0 : -1);
+                    FrontLeftWheelCollider.motorTorque = gearSign * torque * (Mathf.Clamp(motorInput * differantialRatioLeftF, 0, 1) * boostInput) * (PerdatChisloMost) * (PeredatChisloKPP[currentGear]);
+                    FrontRightWheelCollider.motorTorque = gearSign * torque * (Mathf.Clamp(motorInput * differantialRatioRightF, 0, 1) * boostInput) * (PerdatChisloMost) * (PeredatChisloKPP[currentGear]);
                 }
             }
 
@@ -1918,7 +1919,7 @@ public class CarControl : MonoBehaviour {
    		// Brake light strength is -2 × motorInput, clamped. -0.25 gives 0.5, and -0.5 or below
    		// gives full.
    		float blight = Mathf.Clamp (-motorInput*2,0,1);
-		if (Input.GetKeyDown(KeyCode.L)){
+		if (Input.GetKeyDown(KeyCode.L) && UpPlr){
 		if(headLightsOn == true){
 		headLightsOn = false;
 		}else{
@@ -2008,9 +2009,9 @@ reverseLights [i].intensity = blight;
 
 	public void AWDFWD()
 	{
-		// Switches only when every wheel is below 1 RPM. It toggles between RWD and AWD, and from
-		// FWD it goes to RWD.
-		if(RearLeftWheelCollider.rpm < 1 && RearRightWheelCollider.rpm < 1 && FrontLeftWheelCollider.rpm < 1 && FrontRightWheelCollider.rpm < 1)
+		// Switches only when every wheel is below 1 RPM either way. It toggles between RWD and AWD,
+		// and from FWD it goes to RWD.
+		if(Mathf.Abs(RearLeftWheelCollider.rpm) < 1 && Mathf.Abs(RearRightWheelCollider.rpm) < 1 && Mathf.Abs(FrontLeftWheelCollider.rpm) < 1 && Mathf.Abs(FrontRightWheelCollider.rpm) < 1)
 		{
 			if(_wheelTypeChoise == WheelType.RWD)
 			{

@@ -13,7 +13,8 @@ public class Immortal : MonoBehaviour {
         {
             // A later object with a known name notifies the kept one via ImmortalAwake and is not
             // itself kept.
-            GameObject.Find(name).SendMessage("ImmortalAwake");
+            foreach (Immortal kept in FindObjectsOfType(typeof(Immortal)))
+                if (kept != this && kept.name == name) kept.SendMessage("ImmortalAwake");
         }
         else
         {

@@ -31,8 +31,8 @@ public abstract class InteractObj : MonoBehaviour {
             var human = other.GetComponent<HumanControllerBase>();
             if (human)
             {
-                // Leaving clears the interaction even if another object set it later.
-                human.m_curInteraction = null;
+                // Leaving clears the interaction only if this object still holds it.
+                if (human.m_curInteraction == this) human.m_curInteraction = null;
             }
         }
     }

@@ -23,9 +23,10 @@ public class Projectile : MonoBehaviour {
         {
 
             // Damage goes both to the hit collider and to its root, so a receiver on either gets
-            // the hit; one on both gets it twice.
+            // the hit; a collider on the root itself gets it once.
             rhit.collider.gameObject.SendMessage("Damage", info, SendMessageOptions.DontRequireReceiver);
-            rhit.transform.root.SendMessage("Damage", info, SendMessageOptions.DontRequireReceiver);
+            if (rhit.transform.root.gameObject != rhit.collider.gameObject)
+                rhit.transform.root.SendMessage("Damage", info, SendMessageOptions.DontRequireReceiver);
             var rig = rhit.collider.GetComponent<Rigidbody>();
 
             if (rig != null)

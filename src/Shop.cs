@@ -116,10 +116,10 @@ public class Shop : MonoBehaviour
     /// </summary>
     public void BuyItem(int id)
     {
-        // The id must exist in items. The bought flag is saved before money is withdrawn, and
-        // OnBuying runs before the deduction.
+        // The id must exist in items; an item already bought is not sold again. The bought flag is
+        // saved before money is withdrawn, and OnBuying runs before the deduction.
         ShopItem item = items.Find(pred => pred.id == id);
-        if (money < item.price) return;
+        if (money < item.price || item.bought) return;
 
         item.bought = true;
         Save();

@@ -312,12 +312,9 @@ public class Trafic : MonoBehaviour
                                 }
                                 else
                                 {
-                                    // The raised ray reaches the car, so hidden time accrues but
-                                    // the car is not disabled on this path.
-                                    if (CARTimer[c] <= 15f)
-                                    {
-                                        CARTimer[c] = CARTimer[c] + Time.deltaTime;
-                                    }
+                                    // The raised ray reaches the car, so it counts as seen and its
+                                    // timer resets.
+                                    CARTimer[c] = 0;
                                     Debug.DrawRay(transform.position, -(transform.position - CAR[c].transform.position), Color.green);
                                 }
                             }

@@ -156,6 +156,7 @@ public class Weapon : MonoBehaviour, iInventoryItem {
     /// weapon is not added or parented.
     /// </summary>
     public void AddItem(HumanControllerBase human) {
+        bool merged = false;
         human.m_items.ForEach((item) => {
             if(item.GetType() == typeof(Weapon))
             {
@@ -164,11 +165,12 @@ public class Weapon : MonoBehaviour, iInventoryItem {
                 {
                     e.m_clips += m_clips;
                     m_clips = 0;
+                    merged = true;
                 }
             }
         });
 
-        if(m_clips <= 0)
+        if(merged)
         {
             return;
         }

@@ -103,7 +103,8 @@ public class JobTests
         Assert.Equal(1, PlayerPrefs.GetInt("ItemBoughtAK1"));
         Assert.Equal(500, PlayerPrefs.GetInt("money"));
         var soldier = HumanInput.m_singleton.GetComponent<SoldierController>();
-        Assert.Equal("AK", ((Weapon)soldier.m_items[soldier.weaponItem]).m_name);
+        var ak = (Weapon)soldier.m_items[soldier.weaponItem];
+        Assert.Equal("AK", ak.m_name);
 
         // A new run reads the bought flag and the money back from the PlayerPrefs file.
         PlayerPrefs.Save();
@@ -121,6 +122,13 @@ public class JobTests
         Assert.Equal(1, Shop.mainShop.GetCategoryIndex(1));
         Assert.Equal(new[] { "Shotgun" }, Shop.mainShop.GetItemsInCategory("Heavy").Select(i => i.name));
         Assert.Equal(2, Shop.mainShop.GetItemsInCategory(0).Count);
+
+        // A bought item is not sold again.
+        int clips = ak.m_clips;
+        Shop.money = 1500;
+        Run("click PlayerCanvas/ShopPanel/AK");
+        Assert.Equal(1500, Shop.money);
+        Assert.Equal(clips, ak.m_clips);
     }
 
     [Fact]
@@ -259,6 +267,12 @@ public class JobTests
 
         Assert.Equal(Weapon.ShootResut.Done, weapon.Shoot(null));
         Host.Frames(3);
+        Assert.Equal(50f, stats.hp.m_value);
+        Assert.Equal(0, kills);
+        Object.Destroy(Find("HitEffect(Clone)"));
+        weapon.m_cload = 0;
+        weapon.Shoot(null);
+        Host.Frames(3);
         Assert.Equal(0f, stats.hp.m_value);
         var effect = Find("HitEffect(Clone)").transform;
         Assert.True(Vector3.Distance(new Vector3(0, 1.05f, 29.7f), effect.position) < 1e-4f);
@@ -309,6 +323,14 @@ public class JobTests
         Assert.Single(soldier.m_items);
         Assert.Equal(6, ((Weapon)soldier.m_items[0]).m_clips);
         Assert.Equal(0, dropped.m_clips);
+
+        // A weapon with rounds in its clip and no clips in reserve is still picked up.
+        var last = Object.Instantiate(PrefabManager.singleton["Weapons"]["AK"].m_prefab).GetComponent<Weapon>();
+        last.m_clips = 0;
+        last.Drop(civil.GetComponent<CivilController>());
+        Host.Frames(2);
+        Assert.Equal(2, soldier.m_items.Count);
+        Assert.Same(last, soldier.m_items[1]);
     }
 
     [Fact]
@@ -346,10 +368,16 @@ public class JobTests
         var player = HumanInput.m_singleton.GetComponent<SoldierController>();
         Host.Frames(60);
         Assert.False(attack.enabled);
+        // A dead enemy that comes later among the actors is not taken for the living one.
+        var dead = (GameObject)Object.Instantiate(Prefabs.Civilian, guard.transform.position + new Vector3(3, 0, 0), Quaternion.identity);
+        dead.GetComponent<NavMeshAgent>().enabled = false;
+        dead.GetComponent<FractionGO>().m_fraction = 1;
+        dead.GetComponent<HumanStats>().hp.m_value = 0;
         Run("move Player 45 0 45");
         Host.Frames(60);
         Assert.True(attack.enabled);
         Assert.Same(player, attack.m_target);
+        Object.Destroy(dead);
         Assert.Equal("RangedCombat", guard.GetComponent<SoldierController>().state);
 
         player.transform.position = guard.transform.position + new Vector3(0, 0, 60);
@@ -476,6 +504,14 @@ public class JobTests
         Host.Frames(30);
         Assert.Equal(0, car.currentGear);
         Assert.Equal(car.brake, car.RearLeftWheelCollider.brakeTorque);
+        // Front drive in reverse gear drives backwards.
+        car._wheelTypeChoise = CarControl.WheelType.FWD;
+        Run("release CarCanvas/CarControlPanel/Brake");
+        Run("press CarCanvas/CarControlPanel/Gas");
+        Host.Frames(10);
+        Assert.Equal(0, car.currentGear);
+        Assert.True(car.FrontLeftWheelCollider.motorTorque < 0);
+        Run("release CarCanvas/CarControlPanel/Gas");
 
         Run("button CarOut on");
         Host.Frames(1);

@@ -49,10 +49,14 @@ public class RuleTests
         Host.Frames(2);
         var hit = (GameObject)Object.Instantiate(Prefabs.Civilian, car.transform.position + new Vector3(0, 0, 2.3f), Quaternion.identity);
         hit.GetComponent<NavMeshAgent>().enabled = false;
+        hit.GetComponent<HumanStats>().m_money = 250;
+        // A second collider on the body: its hit comes after the death and does not kill again.
+        Build.Box(hit, Vector3.up, new Vector3(0.6f, 1.8f, 0.6f));
         Run("velocity ParkedCar 0 0 5");
         Host.Frames(2);
         Assert.Equal(0f, hit.GetComponent<HumanStats>().hp.m_value);
         Assert.False(hit.GetComponent<CharacterController>().enabled);
+        Assert.Equal(2, All<MoneyDrop>().Length);
     }
 
     [Fact]
@@ -186,6 +190,18 @@ public class RuleTests
     }
 
     [Fact]
+    public void EachCarParentsItsOwnSlipEmitters()
+    {
+        City();
+        var slip = Build.Obj("Slip");
+        slip.AddComponent<ParticleEmitter>();
+        var cars = new[] { Object.Instantiate(Prefabs.Car), Object.Instantiate(Prefabs.Car) }.Select(c => ((GameObject)c).GetComponent<CarControl>()).ToList();
+        cars.ForEach(c => c.wheelSlipPrefab = slip);
+        Host.Frames(1);
+        Assert.All(cars, c => Assert.Equal("Slip(Clone)", c.FrontRightWheelCollider.transform.GetChild(c.FrontRightWheelCollider.transform.childCount - 1).name));
+    }
+
+    [Fact]
     public void CarPublicCalls()
     {
         City();
@@ -248,6 +264,8 @@ public class RuleTests
         all.TryToLoad();
         all.m_relations[0, 1] = AllFractions.Relation.Enemy;
         all.Serialize();
+        // The file is released once written.
+        new FileStream(Relations, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
         all.TryToLoad();
         Assert.Equal(AllFractions.Relation.Enemy, all.m_relations[0, 1]);
 

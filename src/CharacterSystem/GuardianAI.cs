@@ -55,9 +55,9 @@ public class GuardianAI : MonoBehaviour {
     IEnumerator Checking() {
         for (;;) {
             foreach (EventActor h in EventActor.m_humans) {
-                // Every visible enemy calls Attack, so the last one seen in the list becomes the
-                // target.
-                if (h != _evactor && _frac.RelationWith(h.GetComponent<FractionGO>()) == AllFractions.Relation.Enemy && EventActor.Check(_evactor, h, 30.0f, 5.0f)) {
+                // Every visible living enemy calls Attack, so the last one seen in the list becomes
+                // the target.
+                if (h != _evactor && _frac.RelationWith(h.GetComponent<FractionGO>()) == AllFractions.Relation.Enemy && EventActor.Check(_evactor, h, 30.0f, 5.0f) && h.GetComponent<HumanStats>().hp.m_value > 0.0f) {
                     Attack(h.GetComponent<HumanStats>());
                 }
             }

@@ -78,15 +78,15 @@ namespace CharacterSystem
 
         /// <summary>
         /// The hit counts only on layer 11. The dot product is the root body's velocity along the
-        /// line from that body to this character; above 1.5, moving toward it, it kills. The root
-        /// must have a Rigidbody.
+        /// line from that body to this character; above 1.5, moving toward it, it kills a living
+        /// character. The root must have a Rigidbody.
         /// </summary>
         void OnCollisionEnter(Collision col)
         {
             if (col.collider.gameObject.layer == 11)
             {
                 float dot = Vector3.Dot((transform.position - col.transform.root.position).normalized, col.transform.root.GetComponent<Rigidbody>().velocity);
-                if (dot > 1.5f)
+                if (dot > 1.5f && hp.m_value > 0.0f)
                     Death();
             }
         }
