@@ -79,43 +79,43 @@ public class Settings : MonoBehaviour
             }
         }
 
-        foreach (IntSetting floatSet in IntParameters)
+        foreach (IntSetting intSet in IntParameters)
         {
-            if (ParametersList.Find(x => x == floatSet.name) == null)
+            if (ParametersList.Find(x => x == intSet.name) == null)
             {
-                _addNewParameter(floatSet.name);
+                _addNewParameter(intSet.name);
             }
         }
 
-        foreach (BoolSetting floatSet in BoolParameters)
+        foreach (BoolSetting boolSet in BoolParameters)
         {
-            if (ParametersList.Find(x => x == floatSet.name) == null)
+            if (ParametersList.Find(x => x == boolSet.name) == null)
             {
-                _addNewParameter(floatSet.name);
+                _addNewParameter(boolSet.name);
             }
         }
 
-        foreach (EnumSetting floatSet in EnumParameters)
+        foreach (EnumSetting enumSet in EnumParameters)
         {
-            if (ParametersList.Find(x => x == floatSet.name) == null)
+            if (ParametersList.Find(x => x == enumSet.name) == null)
             {
-                _addNewParameter(floatSet.name);
+                _addNewParameter(enumSet.name);
             }
         }
 
-        foreach (StringSetting floatSet in StringParameters)
+        foreach (StringSetting stringSet in StringParameters)
         {
-            if (ParametersList.Find(x => x == floatSet.name) == null)
+            if (ParametersList.Find(x => x == stringSet.name) == null)
             {
-                _addNewParameter(floatSet.name);
+                _addNewParameter(stringSet.name);
             }
         }
 
-        foreach (SwitchSetting floatSet in SwitchParameters)
+        foreach (SwitchSetting switchSet in SwitchParameters)
         {
-            if (ParametersList.Find(x => x == floatSet.name) == null)
+            if (ParametersList.Find(x => x == switchSet.name) == null)
             {
-                _addNewParameter(floatSet.name);
+                _addNewParameter(switchSet.name);
             }
         }
     }
