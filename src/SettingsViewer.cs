@@ -33,98 +33,98 @@ public class SettingsViewer : MonoBehaviour
         {
             if (settingsController.IntParameters.Find(x => x.name == selectedSettings[settingIndex]) != null)
             {
-                var temp = settingsController.IntParameters.Find(x => x.name == selectedSettings[settingIndex]);
+                var setting = settingsController.IntParameters.Find(x => x.name == selectedSettings[settingIndex]);
                 // uiIndex selects which prefab in Elements the control is built from.
-                temp.Controller = Instantiate(settingsController.Elements[temp.uiIndex]);
-                temp.Controller.transform.SetParent(transform, false);
-                temp.EmptyLevelIcon = settingsController.EmptyLevelIcon;
-                temp.FillLevelIcon = settingsController.FillLevelIcon;
-                temp.UpdateLevel();
-                temp.Controller.name = temp.name;
-                Button F_Button = temp.Controller.GetComponent<Button>();
+                setting.Controller = Instantiate(settingsController.Elements[setting.uiIndex]);
+                setting.Controller.transform.SetParent(transform, false);
+                setting.EmptyLevelIcon = settingsController.EmptyLevelIcon;
+                setting.FillLevelIcon = settingsController.FillLevelIcon;
+                setting.UpdateLevel();
+                setting.Controller.name = setting.name;
+                Button F_Button = setting.Controller.GetComponent<Button>();
                 // Update methods find their control by the setting's name, so this renaming is
                 // required.
-                F_Button.name = temp.name;
-                F_Button.transform.FindChild("Image").GetComponent<Image>().sprite = temp.Icon;
+                F_Button.name = setting.name;
+                F_Button.transform.FindChild("Image").GetComponent<Image>().sprite = setting.Icon;
                 // An empty text hides the label instead of showing a blank one.
-                if (temp.text == string.Empty)
+                if (setting.text == string.Empty)
                     F_Button.transform.FindChild("Group").FindChild("Text").gameObject.SetActive(false);
                 else
-                    F_Button.transform.FindChild("Group").FindChild("Text").GetComponent<Text>().text = temp.text;
-                // temp is declared inside the loop, so each listener updates its own setting.
-                F_Button.onClick.AddListener(delegate { temp.Update(); });
+                    F_Button.transform.FindChild("Group").FindChild("Text").GetComponent<Text>().text = setting.text;
+                // setting is declared inside the loop, so each listener updates its own setting.
+                F_Button.onClick.AddListener(delegate { setting.Update(); });
             }
             else if (settingsController.FloatParameters.Find(x => x.name == selectedSettings[settingIndex]) != null)
             {
-                var temp = settingsController.FloatParameters.Find(x => x.name == selectedSettings[settingIndex]);
-                temp.Controller = Instantiate(settingsController.Elements[temp.uiIndex]);
-                temp.Controller.transform.SetParent(transform, false);
-                temp.Controller.name = temp.name;
-                Slider F_Slider = temp.Controller.transform.FindChild("Slider").GetComponent<Slider>();
-                temp.Controller.transform.FindChild("Text").GetComponent<Text>().text = temp.name;
-                F_Slider.name = temp.name;
-                F_Slider.maxValue = temp.max;
-                F_Slider.minValue = temp.min;
+                var setting = settingsController.FloatParameters.Find(x => x.name == selectedSettings[settingIndex]);
+                setting.Controller = Instantiate(settingsController.Elements[setting.uiIndex]);
+                setting.Controller.transform.SetParent(transform, false);
+                setting.Controller.name = setting.name;
+                Slider F_Slider = setting.Controller.transform.FindChild("Slider").GetComponent<Slider>();
+                setting.Controller.transform.FindChild("Text").GetComponent<Text>().text = setting.name;
+                F_Slider.name = setting.name;
+                F_Slider.maxValue = setting.max;
+                F_Slider.minValue = setting.min;
                 // Set before the listener is attached, so the initial value does not call Update.
-                F_Slider.value = temp.value;
-                F_Slider.onValueChanged.AddListener(delegate { temp.Update(); });
+                F_Slider.value = setting.value;
+                F_Slider.onValueChanged.AddListener(delegate { setting.Update(); });
             }
             else if (settingsController.BoolParameters.Find(x => x.name == selectedSettings[settingIndex]) != null)
             {
-                var temp = settingsController.BoolParameters.Find(x => x.name == selectedSettings[settingIndex]);
-                temp.Controller = Instantiate(settingsController.Elements[temp.uiIndex]);
-                temp.Controller.transform.SetParent(transform, false);
-                temp.Controller.name = temp.name;
-                Toggle toggle = temp.Controller.GetComponent<Toggle>();
-                toggle.name = temp.name;
-                toggle.isOn = temp.value;
-                toggle.transform.FindChild("Label").GetComponent<Text>().text = temp.name;
-                toggle.onValueChanged.AddListener(delegate { temp.Update(); });
+                var setting = settingsController.BoolParameters.Find(x => x.name == selectedSettings[settingIndex]);
+                setting.Controller = Instantiate(settingsController.Elements[setting.uiIndex]);
+                setting.Controller.transform.SetParent(transform, false);
+                setting.Controller.name = setting.name;
+                Toggle toggle = setting.Controller.GetComponent<Toggle>();
+                toggle.name = setting.name;
+                toggle.isOn = setting.value;
+                toggle.transform.FindChild("Label").GetComponent<Text>().text = setting.name;
+                toggle.onValueChanged.AddListener(delegate { setting.Update(); });
             }
             else if (settingsController.EnumParameters.Find(x => x.name == selectedSettings[settingIndex]) != null)
             {
-                var temp = settingsController.EnumParameters.Find(x => x.name == selectedSettings[settingIndex]);
-                temp.Controller = Instantiate(settingsController.Elements[temp.uiIndex]);
-                temp.Controller.transform.SetParent(transform, false);
-                temp.Controller.name = temp.name;
-                Dropdown F_DropDwon = temp.Controller.transform.FindChild("Dropdown").GetComponent<Dropdown>();
-                temp.Controller.transform.FindChild("Text").GetComponent<Text>().text = temp.name;
-                F_DropDwon.name = temp.name;
+                var setting = settingsController.EnumParameters.Find(x => x.name == selectedSettings[settingIndex]);
+                setting.Controller = Instantiate(settingsController.Elements[setting.uiIndex]);
+                setting.Controller.transform.SetParent(transform, false);
+                setting.Controller.name = setting.name;
+                Dropdown F_DropDown = setting.Controller.transform.FindChild("Dropdown").GetComponent<Dropdown>();
+                setting.Controller.transform.FindChild("Text").GetComponent<Text>().text = setting.name;
+                F_DropDown.name = setting.name;
                 // currentValue must be a valid index into values.
-                F_DropDwon.transform.FindChild("Label").GetComponent<Text>().text = temp.values[temp.currentValue];
-                foreach (string enumElement in temp.values)
+                F_DropDown.transform.FindChild("Label").GetComponent<Text>().text = setting.values[setting.currentValue];
+                foreach (string enumElement in setting.values)
                 {
                     // Options are appended after any the prefab already has, so indices match
                     // values only if it starts empty.
-                    F_DropDwon.options.Add(new Dropdown.OptionData() { text = enumElement });
+                    F_DropDown.options.Add(new Dropdown.OptionData() { text = enumElement });
                 }
-                F_DropDwon.value = temp.currentValue;
-                F_DropDwon.onValueChanged.AddListener(delegate { temp.Update(); });
+                F_DropDown.value = setting.currentValue;
+                F_DropDown.onValueChanged.AddListener(delegate { setting.Update(); });
             }
             else if (settingsController.StringParameters.Find(x => x.name == selectedSettings[settingIndex]) != null)
             {
-                var temp = settingsController.StringParameters.Find(x => x.name == selectedSettings[settingIndex]);
-                temp.Controller = Instantiate(settingsController.Elements[temp.uiIndex]);
-                temp.Controller.transform.SetParent(transform, false);
-                temp.Controller.name = temp.name;
-                InputField F_InputField = temp.Controller.transform.FindChild("InputField").GetComponent<InputField>();
-                temp.Controller.transform.FindChild("Text").GetComponent<Text>().text = temp.name;
-                F_InputField.name = temp.name;
-                F_InputField.text = temp.value;
-                F_InputField.onEndEdit.AddListener(delegate { temp.Update(); });
+                var setting = settingsController.StringParameters.Find(x => x.name == selectedSettings[settingIndex]);
+                setting.Controller = Instantiate(settingsController.Elements[setting.uiIndex]);
+                setting.Controller.transform.SetParent(transform, false);
+                setting.Controller.name = setting.name;
+                InputField F_InputField = setting.Controller.transform.FindChild("InputField").GetComponent<InputField>();
+                setting.Controller.transform.FindChild("Text").GetComponent<Text>().text = setting.name;
+                F_InputField.name = setting.name;
+                F_InputField.text = setting.value;
+                F_InputField.onEndEdit.AddListener(delegate { setting.Update(); });
             }
             else if (settingsController.SwitchParameters.Find(x => x.name == selectedSettings[settingIndex]) != null)
             {
-                var temp = settingsController.SwitchParameters.Find(x => x.name == selectedSettings[settingIndex]);
-                temp.Controller = Instantiate(settingsController.Elements[temp.uiIndex]);
-                temp.Controller.transform.SetParent(transform, false);
-                temp.Controller.name = temp.name;
-                if (temp.sprite != null)
+                var setting = settingsController.SwitchParameters.Find(x => x.name == selectedSettings[settingIndex]);
+                setting.Controller = Instantiate(settingsController.Elements[setting.uiIndex]);
+                setting.Controller.transform.SetParent(transform, false);
+                setting.Controller.name = setting.name;
+                if (setting.sprite != null)
                 {
-                    temp.Controller.transform.FindChild("Image").GetComponent<Image>().sprite = temp.sprite;
+                    setting.Controller.transform.FindChild("Image").GetComponent<Image>().sprite = setting.sprite;
                 }
                 // No listener is attached; callers reach the Button through Settings.GetSwitch.
-                temp.Controller.transform.FindChild("Text").GetComponent<Text>().text = temp.text;
+                setting.Controller.transform.FindChild("Text").GetComponent<Text>().text = setting.text;
             }
         }
     }
