@@ -52,7 +52,7 @@ public class AllFractions : MonoBehaviour
 		singleton = this;
 	}
     
-    //Desirialize data if it is possible
+    //Deserialize data if it is possible
 	public void Deserialize(TextAsset asset)
 	{
 		BinaryFormatter bFormatter = new BinaryFormatter();

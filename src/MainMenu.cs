@@ -19,7 +19,7 @@ public class MainMenu : MonoBehaviour {
         m_StartGameBtn.onClick.AddListener(() => GameManager.m_singleton.StartGame());
         m_ExitBtn.onClick.AddListener(() => Application.Quit());
         m_SettingBtn.onClick.AddListener(() => ShowSettings());
-        m_ApplySettingBtn.onClick.AddListener(() => ShowMainMneu());
+        m_ApplySettingBtn.onClick.AddListener(() => ShowMainMenu());
         AdController.singleton.ShowTopBanner();
     }
 
@@ -29,7 +29,7 @@ public class MainMenu : MonoBehaviour {
         settingsPanel.SetActive(true);
     }
 
-    public void ShowMainMneu()
+    public void ShowMainMenu()
     {
         mainMenuPanel.SetActive(true);
         settingsPanel.SetActive(false);

@@ -52,11 +52,11 @@ public class Weapon : MonoBehaviour, iInventoryItem {
     /// Refuses while reloading between shots or with an empty clip. m_cload is set to m_load, the
     /// delay in seconds before the next shot.
     /// </summary>
-    public ShootResut Shoot(HumanStats from) {
+    public ShootResult Shoot(HumanStats from) {
         if (m_cload > 0)
-            return ShootResut.NotLoaded;
+            return ShootResult.NotLoaded;
         if (m_ammos  <= 0)
-            return ShootResut.NoAmmo;
+            return ShootResult.NoAmmo;
         if (_anim)
             _anim.Play();
 
@@ -70,10 +70,10 @@ public class Weapon : MonoBehaviour, iInventoryItem {
         m_info.from = from;
         bullet.info = m_info;
         bullet.transform.Spread(m_spread);
-        return ShootResut.Done;
+        return ShootResult.Done;
     }
 
-    public enum ShootResut {
+    public enum ShootResult {
         Done = 0,
         NotLoaded = 1,
         NoAmmo = 2

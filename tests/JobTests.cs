@@ -265,7 +265,7 @@ public class JobTests
         var witness = (GameObject)Object.Instantiate(Prefabs.Civilian, new Vector3(2, 0, 31), Quaternion.identity);
         witness.AddComponent<KillCounter>().onKill = () => kills++;
 
-        Assert.Equal(Weapon.ShootResut.Done, weapon.Shoot(null));
+        Assert.Equal(Weapon.ShootResult.Done, weapon.Shoot(null));
         Host.Frames(3);
         Assert.Equal(50f, stats.hp.m_value);
         Assert.Equal(0, kills);

@@ -303,11 +303,11 @@ public class RuleTests
         City();
         var weapon = Object.Instantiate(PrefabManager.singleton["Weapons"]["Shotgun"].m_prefab).GetComponent<Weapon>();
         Host.Frames(1);
-        Assert.Equal(Weapon.ShootResut.Done, weapon.Shoot(null));
-        Assert.Equal(Weapon.ShootResut.NotLoaded, weapon.Shoot(null));
+        Assert.Equal(Weapon.ShootResult.Done, weapon.Shoot(null));
+        Assert.Equal(Weapon.ShootResult.NotLoaded, weapon.Shoot(null));
         Host.Frames(42);
         weapon.m_ammos = 0;
-        Assert.Equal(Weapon.ShootResut.NoAmmo, weapon.Shoot(null));
+        Assert.Equal(Weapon.ShootResult.NoAmmo, weapon.Shoot(null));
         Assert.Equal(0f, weapon.m_cload);
     }
 

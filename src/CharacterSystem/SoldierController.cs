@@ -91,13 +91,13 @@ public class SoldierController : HumanControllerBase {
         {
             switch (m_weapon.Shoot(m_stats))
             {
-                case Weapon.ShootResut.Done:
+                case Weapon.ShootResult.Done:
                     _anim.SetTrigger("Shoot");
                     // Broadcasts Shot with the shooter's stats, which pedestrians and guards react
                     // to.
                     _event.PulseEvent("Shot", 30f, 10.0f, m_stats);
                     break;
-                case Weapon.ShootResut.NoAmmo:
+                case Weapon.ShootResult.NoAmmo:
                     Reload();
                     break;
             }
