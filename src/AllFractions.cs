@@ -119,13 +119,13 @@ public class AllFractions : MonoBehaviour
 	/// <summary>
 	/// Looks up a fraction by exact name; returns null when none matches.
 	/// </summary>
-	public Fraction this[string nname]
+	public Fraction this[string fractionName]
 	{
 		get
 		{
 			foreach(Fraction f in m_fractions)
 			{
-				if (f.m_name == nname)
+				if (f.m_name == fractionName)
 					return f;
 			}
 			return null;

@@ -65,16 +65,17 @@ public class AllPanels : MonoBehaviour
     }
 
     /// <summary>
-    /// num and every friends entry must be valid indexes into panels, and friends must not be null.
+    /// index and every friends entry must be valid indexes into panels, and friends must not be
+    /// null.
     /// </summary>
-    public void EnableSinglePanel(int num)
+    public void EnableSinglePanel(int index)
     {
         foreach (Panel item in panels)
         {
             item.panel.SetActive(false);
         }
-        panels[num].panel.SetActive(true);
-        foreach(int item in panels[num].friends)
+        panels[index].panel.SetActive(true);
+        foreach(int item in panels[index].friends)
         {
             panels[item].panel.SetActive(true);
         }

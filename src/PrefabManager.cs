@@ -13,11 +13,11 @@ public class PrefabManager : MonoBehaviour {
         public List<ItemInfo> m_list;
         public string m_name = "New group";
 
-        public ItemInfo this[string nname] {
+        public ItemInfo this[string itemName] {
             get {
                 foreach (var pn in m_list)
                 {
-                    if (pn.m_name == nname) return pn;
+                    if (pn.m_name == itemName) return pn;
                 }
                 return null;
             }
@@ -37,10 +37,10 @@ public class PrefabManager : MonoBehaviour {
     public static PrefabManager singleton;
     public List<PrefabSet> m_sets;
 
-    public PrefabSet GetAt(string nname) {
+    public PrefabSet GetAt(string setName) {
         foreach (var ps in m_sets)
         {
-            if (ps.m_name == nname) return ps;
+            if (ps.m_name == setName) return ps;
         }
         return null;
     }
@@ -48,8 +48,8 @@ public class PrefabManager : MonoBehaviour {
     /// <summary>
     /// Same as GetAt: null on an unknown name.
     /// </summary>
-    public PrefabSet this[string nname] {
-        get { return GetAt(nname); }
+    public PrefabSet this[string setName] {
+        get { return GetAt(setName); }
     }
 
     private void Awake() {

@@ -71,12 +71,12 @@ public class TargetMatch : MonoBehaviour
     /// A valid index snaps the character to that target as a child. Any other index detaches it to
     /// the world.
     /// </summary>
-    void StopMatching(int num)
+    void StopMatching(int index)
     {
         _isMatching = false;
-        if (num >= 0 && num < m_target.m_targets.Length)
+        if (index >= 0 && index < m_target.m_targets.Length)
         {
-            transform.SetParent(m_target[num], false);
+            transform.SetParent(m_target[index], false);
             transform.localPosition = Vector3.zero;
             transform.localRotation = Quaternion.identity;
         }

@@ -367,9 +367,9 @@ public class Trafic : MonoBehaviour
         RPK.Clear();
     }
 
-    private void OnLevelWasLoaded(int num)
+    private void OnLevelWasLoaded(int level)
 	{
-        if(num == 0)
+        if(level == 0)
 		{
             // Removes only this component, not its GameObject, when scene index 0 loads.
             Destroy(this);
