@@ -148,7 +148,7 @@ public class BoolSetting : BaseSetting
     public override void Load()
     {
         // An unsaved key reads as 0, which loads as false.
-        value = PlayerPrefs.GetInt("BoolSetting_" + name) == 1 ? true : false;
+        value = PlayerPrefs.GetInt("BoolSetting_" + name) == 1;
     }
 
     public override void Update()

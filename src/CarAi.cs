@@ -130,7 +130,7 @@ public class CarAi : HumanControllerBase
 		{
 			// Angle between the directions to the next two points, in degrees; under 10 counts as
 			// straight road.
-			UglPovorota = Mathf.Acos(Mathf.Clamp(Q1 / Q2, -1, 1)) * 57.2958f;
+			UglPovorota = Mathf.Acos(Mathf.Clamp(Q1 / Q2, -1, 1)) * Mathf.Rad2Deg;
 		}
 		
 		Debug.DrawLine(transform.position,Toch1,Color.red);

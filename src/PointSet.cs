@@ -1,12 +1,7 @@
-#region
-
-
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-
-#endregion
 
 /// <summary>
 /// Registry of waypoint graphs keyed by set name. Each Point's neighbour list is rebuilt from the
@@ -23,8 +18,7 @@ public class PointSet : MonoBehaviour {
     /// TrafficSpawner does from Start.
     /// </summary>
     public static PointSet GetPointSet(string name) {
-        var p = _allsets[name];
-        return p;
+        return _allsets[name];
     }
 
     public bool IsPointValid(int index) {

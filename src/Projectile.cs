@@ -19,7 +19,7 @@ public class Projectile : MonoBehaviour {
         ray.origin = transform.position;
         ray.direction = transform.forward;
 
-        if (Physics.Raycast(ray, out rhit, info.speed*Time.deltaTime, (int) info.rc_mask))
+        if (Physics.Raycast(ray, out rhit, info.speed*Time.deltaTime, info.rc_mask))
         {
 
             // Damage goes both to the hit collider and to its root, so a receiver on either gets
@@ -27,11 +27,6 @@ public class Projectile : MonoBehaviour {
             rhit.collider.gameObject.SendMessage("Damage", info, SendMessageOptions.DontRequireReceiver);
             if (rhit.transform.root.gameObject != rhit.collider.gameObject)
                 rhit.transform.root.SendMessage("Damage", info, SendMessageOptions.DontRequireReceiver);
-            var rig = rhit.collider.GetComponent<Rigidbody>();
-
-            if (rig != null)
-            {
-            }
 
             EventActor.PulseEvent("OnBulletHit", 15, 5, rhit.point);
 
