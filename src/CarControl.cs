@@ -1541,10 +1541,6 @@ public class CarControl : MonoBehaviour {
 	{
 		changingGear = true;
 
-		if(gearShiftingClips.Length >= 1) 
-		{
-		}
-
 		yield return new WaitForSeconds(.5f);
 		
 		changingGear = false;
@@ -1663,11 +1659,11 @@ public class CarControl : MonoBehaviour {
 			}
 		}
 
-		WheelHit RCCWheelCollider2;
-		RearRightWheelCollider.GetGroundHit (out RCCWheelCollider2);
+		WheelHit rearRightHit;
+		RearRightWheelCollider.GetGroundHit (out rearRightHit);
 		// driftAngle follows rear right sideways slip, clamped to ±35, at a rate of 2 per second.
 		// The front meshes and the steering wheel add a fifth of it.
-		driftAngle = Mathf.Lerp (driftAngle,Mathf.Clamp (RCCWheelCollider2.sidewaysSlip, -35, 35),Time.deltaTime * 2f);
+		driftAngle = Mathf.Lerp (driftAngle,Mathf.Clamp (rearRightHit.sidewaysSlip, -35, 35),Time.deltaTime * 2f);
 
 		// The steering wheel turns 12 times the front wheel angle. 10° at the wheels gives 120°.
 		if(SteeringWheel)
@@ -1708,30 +1704,30 @@ public class CarControl : MonoBehaviour {
 	{
 		if(_wheelParticles.Count > 0)
         {
-        	WheelHit RCCWheelCollider;
+        	WheelHit wheelHit;
 
-	        FrontRightWheelCollider.GetGroundHit (out RCCWheelCollider);
+	        FrontRightWheelCollider.GetGroundHit (out wheelHit);
 	        // Smoke shows when sideways slip passes 0.25 or forward slip passes 0.5. These
 	        // thresholds match SkidAudio.
-	        if(Mathf.Abs(RCCWheelCollider.sidewaysSlip) > 0.25f || Mathf.Abs(RCCWheelCollider.forwardSlip) > 0.5f)
+	        if(Mathf.Abs(wheelHit.sidewaysSlip) > 0.25f || Mathf.Abs(wheelHit.forwardSlip) > 0.5f)
 	            _wheelParticles [0].GetComponent<ParticleEmitter> ().emit = true;
 	        else
 	        	_wheelParticles [0].GetComponent<ParticleEmitter> ().emit = false;
 
-	        FrontLeftWheelCollider.GetGroundHit (out RCCWheelCollider);
-	        if(Mathf.Abs(RCCWheelCollider.sidewaysSlip) > 0.25f || Mathf.Abs(RCCWheelCollider.forwardSlip) > 0.5f)
+	        FrontLeftWheelCollider.GetGroundHit (out wheelHit);
+	        if(Mathf.Abs(wheelHit.sidewaysSlip) > 0.25f || Mathf.Abs(wheelHit.forwardSlip) > 0.5f)
 	            _wheelParticles [1].GetComponent<ParticleEmitter> ().emit = true;
 	        else
 	        	_wheelParticles [1].GetComponent<ParticleEmitter> ().emit = false;
 	        
-        	RearRightWheelCollider.GetGroundHit (out RCCWheelCollider);
-	        if(Mathf.Abs(RCCWheelCollider.sidewaysSlip) > 0.25f || Mathf.Abs(RCCWheelCollider.forwardSlip) > 0.5f)
+        	RearRightWheelCollider.GetGroundHit (out wheelHit);
+	        if(Mathf.Abs(wheelHit.sidewaysSlip) > 0.25f || Mathf.Abs(wheelHit.forwardSlip) > 0.5f)
 	            _wheelParticles [2].GetComponent<ParticleEmitter> ().emit = true;
 	        else
 	            _wheelParticles [2].GetComponent<ParticleEmitter> ().emit = false;
 	        
-        	RearLeftWheelCollider.GetGroundHit (out RCCWheelCollider);
-	        if(Mathf.Abs(RCCWheelCollider.sidewaysSlip) > 0.25f || Mathf.Abs(RCCWheelCollider.forwardSlip) > 0.5f)
+        	RearLeftWheelCollider.GetGroundHit (out wheelHit);
+	        if(Mathf.Abs(wheelHit.sidewaysSlip) > 0.25f || Mathf.Abs(wheelHit.forwardSlip) > 0.5f)
 	            _wheelParticles [3].GetComponent<ParticleEmitter> ().emit = true;
 	        else
 	        	_wheelParticles [3].GetComponent<ParticleEmitter> ().emit = false;
@@ -1780,20 +1776,20 @@ public class CarControl : MonoBehaviour {
 	public void SkidAudio()
     {
         if (!skidSound) return;
-        WheelHit RCCWheelCollider;
+        WheelHit frontRightHit;
 
-		FrontRightWheelCollider.GetGroundHit (out RCCWheelCollider);
+		FrontRightWheelCollider.GetGroundHit (out frontRightHit);
 
-		WheelHit RCCWheelCollider3;
-		RearRightWheelCollider.GetGroundHit (out RCCWheelCollider3);
+		WheelHit rearRightHit;
+		RearRightWheelCollider.GetGroundHit (out rearRightHit);
 
         // Volume = front sideways slip + (front and rear forward slip) / 4. 0.3, 0.6 and 0.8 give
         // 0.65. Otherwise it fades by 1 per second, and AudioSource clamps volume to the 0 to 1
         // range.
-        if (Mathf.Abs(RCCWheelCollider.sidewaysSlip) > 0.25f || Mathf.Abs(RCCWheelCollider3.forwardSlip) > 0.5f || Mathf.Abs(RCCWheelCollider.forwardSlip) > 0.5f) {
+        if (Mathf.Abs(frontRightHit.sidewaysSlip) > 0.25f || Mathf.Abs(rearRightHit.forwardSlip) > 0.5f || Mathf.Abs(frontRightHit.forwardSlip) > 0.5f) {
 			if(rigid.velocity.magnitude > 1)
             {
-                skidSound.volume = Mathf.Abs(RCCWheelCollider.sidewaysSlip) + (Mathf.Abs(RCCWheelCollider.forwardSlip) + Mathf.Abs(RCCWheelCollider3.forwardSlip)) / 4;
+                skidSound.volume = Mathf.Abs(frontRightHit.sidewaysSlip) + (Mathf.Abs(frontRightHit.forwardSlip) + Mathf.Abs(rearRightHit.forwardSlip)) / 4;
             }
             else
             {
