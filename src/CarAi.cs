@@ -12,8 +12,8 @@ public class CarAi : HumanControllerBase
 	public Vector3 Toch3;
 	public Vector3 Vect1;
 	public Vector3 Vect2;
-	private float Q1;
-	private float Q2;
+	private float dot;
+	private float lengthProduct;
 	public float UglPovorota;
 	public Transform TochP;
 	public Transform Vperd;
@@ -122,15 +122,15 @@ public class CarAi : HumanControllerBase
 		Vect1 = Toch1 - transform.position;
 		Vect2 = Toch2 - transform.position;
 		
-		Q1 = Vect1.x * Vect2.x + Vect1.y * Vect2.y + Vect1.z * Vect2.z;
-		Q2 = Mathf.Sqrt((Vect1.x * Vect1.x) + (Vect1.y * Vect1.y) + (Vect1.z * Vect1.z)) * Mathf.Sqrt((Vect2.x * Vect2.x) + (Vect2.y * Vect2.y) + (Vect2.z * Vect2.z));
+		dot = Vect1.x * Vect2.x + Vect1.y * Vect2.y + Vect1.z * Vect2.z;
+		lengthProduct = Mathf.Sqrt((Vect1.x * Vect1.x) + (Vect1.y * Vect1.y) + (Vect1.z * Vect1.z)) * Mathf.Sqrt((Vect2.x * Vect2.x) + (Vect2.y * Vect2.y) + (Vect2.z * Vect2.z));
 		
 		// Guards the division when the car sits on either point.
-		if (Q2 != 0)
+		if (lengthProduct != 0)
 		{
 			// Angle between the directions to the next two points, in degrees; under 10 counts as
 			// straight road.
-			UglPovorota = Mathf.Acos(Mathf.Clamp(Q1 / Q2, -1, 1)) * Mathf.Rad2Deg;
+			UglPovorota = Mathf.Acos(Mathf.Clamp(dot / lengthProduct, -1, 1)) * Mathf.Rad2Deg;
 		}
 		
 		Debug.DrawLine(transform.position,Toch1,Color.red);
